@@ -1,0 +1,10 @@
+namespace Driver_GALDERO_V40 {
+    using System.Windows;
+    
+    
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : System.Windows.Application {
+    }
+}
