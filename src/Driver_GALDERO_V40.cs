@@ -677,10 +677,10 @@ namespace Driver_GALDERO_V40
 
             gridmain = NewGrid(8, 2);
             ERPLB = new Label { Content = "ERP" };
-            ERPCB = new ComboBox();
+            ERPCB = new ComboBox { ItemsSource = new[] { "ERP 0", "ERP 1", "Primavera (até v10)", "Sage 100c", "Sendys", "Sage 50c", "Primavera (v10 e seguintes)", "ERP 7", "Eticadata 19", "Eticadata 22" } };
             ERPCB.SelectionChanged += new SelectionChangedEventHandler(ERPCB_SelectionChanged);
             ConnectionLB = new Label { Content = "Tipo de ligação" };
-            ConnectionTypeCB = new ComboBox();
+            ConnectionTypeCB = new ComboBox { ItemsSource = new[] { "ODBC", "SQL Server" } };
             ConnectionTypeCB.SelectionChanged += new SelectionChangedEventHandler(ConnectionTypeCB_SelectionChanged);
             LBServer = new Label { Content = "Servidor" };
             ServerTB = new TextBox();
@@ -761,7 +761,7 @@ namespace Driver_GALDERO_V40
             Place(Grid2, GridBDSistema, 1, 0);
 
             Grid_ForcarIntegracao = NewGrid(1, 4);
-            CBTipoOrigem = new ComboBox();
+            CBTipoOrigem = new ComboBox { ItemsSource = new[] { "DCO", "DSO" } };
             TBDocDestino = new TextBox();
             TBSerie = new TextBox();
             TBStamp = new TextBox();
@@ -844,6 +844,7 @@ namespace Driver_GALDERO_V40
             ImprimirButton = new Button { Content = "Imprimir" };
             ImprimirButton.Click += new RoutedEventHandler(Imprimir_Click);
             TesteBtn = new Button { Content = "Teste" };
+            TesteBtn.Click += new RoutedEventHandler(TesteBtn_Click);
             IntegraBtn = new Button { Content = "Integrar" };
             IntegraBtn.Click += new RoutedEventHandler(IntegraBtn_Click);
             Place(GridButtons, SaveBtn, 0, 0);

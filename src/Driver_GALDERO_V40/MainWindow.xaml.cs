@@ -723,6 +723,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMessage))
                             {
                                 cAppUtils.AddLog("A criar o anexo ", "", cConst.ERPPRI10PRIMAVERA, ref sLogError);
+                                Eticadata19.Eticadata19.Create_Attachements(s_IDProduto, ref sMessage);
 
                                 if (sMessage != "")
                                 {

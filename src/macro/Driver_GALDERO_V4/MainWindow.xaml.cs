@@ -1,8 +1,3 @@
-using Kpremium.Scripts;
-using KVSDK;
-using KVSDK.Base;
-using KVSDK.Base.Document.SalesDocument;
-using KVSDK.Components.DocIntegration.ExternalDbfDocs;
 using System;
 using System.Data.SqlClient;
 using System.Runtime.InteropServices;
