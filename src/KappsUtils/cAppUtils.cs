@@ -15,7 +15,7 @@ namespace KappsUtils
             public const string Eticadata19 = "8";
         }
 
-        // Chave das passwords guardadas
+        // Chave das passwords guardadas na base de dados (CompaniesProperties)
         public static string sGazua1 = "Kapps.Galdero#V40";
 
         // Base de dados geral (ficheiro ini)
@@ -132,7 +132,7 @@ namespace KappsUtils
             UTILIZADOR_SQL_G = LerValor(dValores, "UTILIZADOR_SQL_G");
             PASSWORD_SQL_G = LerValor(dValores, "PASSWORD_SQL_G");
             if (PASSWORD_SQL_G != "")
-                PASSWORD_SQL_G = Decrypt(PASSWORD_SQL_G, sGazua1);
+                PASSWORD_SQL_G = Desproteger(PASSWORD_SQL_G);
             bFazTempos = LerValor(dValores, "bFazTempos") == "1";
         }
 
@@ -144,7 +144,7 @@ namespace KappsUtils
                 "PORT_G=" + PORT_G,
                 "BD_G=" + BD_G,
                 "UTILIZADOR_SQL_G=" + UTILIZADOR_SQL_G,
-                "PASSWORD_SQL_G=" + Encrypt(PASSWORD_SQL_G, sGazua1),
+                "PASSWORD_SQL_G=" + Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(PASSWORD_SQL_G), null, DataProtectionScope.LocalMachine)),
                 "bFazTempos=" + (bFazTempos ? "1" : "0")
             });
         }
@@ -153,6 +153,20 @@ namespace KappsUtils
         {
             string sValor;
             return dValores.TryGetValue(sChave, out sValor) ? sValor : "";
+        }
+
+        // A password do ficheiro ini fica protegida pelo Windows (DPAPI) nesta máquina; a de um ficheiro
+        // ainda cifrado com sGazua1 lê-se como dantes e passa a DPAPI na próxima gravação
+        private static string Desproteger(string sTexto)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(sTexto), null, DataProtectionScope.LocalMachine));
+            }
+            catch (CryptographicException)
+            {
+                return Decrypt(sTexto, sGazua1);
+            }
         }
 
         // AES com a chave tirada de sChave; o IV vai à frente do texto cifrado, tudo em Base64

@@ -2,6 +2,8 @@ using System;
 using System.Data;
 using System.Data.Odbc;
 using System.IO;
+using System.Reflection;
+using System.Security.Cryptography;
 using KappsUtils;
 using Xunit;
 
@@ -37,6 +39,18 @@ namespace Driver_GALDERO_V40.Tests
 
             string sFicheiro = Path.Combine(sPastaPrograma, "Driver_GALDERO_V40.ini");
             Assert.DoesNotContain("Segredo#2024", File.ReadAllText(sFicheiro));
+
+            // A password guardada não se lê com a chave que está no programa
+            string sGuardada = File.ReadAllLines(sFicheiro)[5].Substring("PASSWORD_SQL_G=".Length);
+            string sLida = null;
+            try { sLida = cAppUtils.Decrypt(sGuardada, cAppUtils.sGazua1); } catch (CryptographicException) { }
+            Assert.NotEqual("Segredo#2024", sLida);
+
+            // Um ficheiro ainda cifrado com essa chave continua a ler-se
+            MethodInfo oEncrypt = typeof(cAppUtils).GetMethod("Encrypt", BindingFlags.NonPublic | BindingFlags.Static);
+            File.WriteAllText(sFicheiro, "PASSWORD_SQL_G=" + oEncrypt.Invoke(null, new object[] { "Segredo#2024", cAppUtils.sGazua1 }));
+            cAppUtils.pLoadIni();
+            Assert.Equal("Segredo#2024", cAppUtils.PASSWORD_SQL_G);
 
             // Sem ficheiro, os valores ficam vazios
             File.Delete(sFicheiro);
