@@ -363,7 +363,14 @@ namespace Driver_GALDERO_V40
 
         private void Imprimir_Click(object sender, RoutedEventArgs e)
         {
-            Imprimir_Doc(TipoDoc.Text, Serie.Text, MSSDUtils.cConversions.sysStringToInt(Numero.Text), Filial.Text, Convert.ToInt16(Copias.Text), Report.Text);
+            try
+            {
+                Imprimir_Doc(TipoDoc.Text, Serie.Text, MSSDUtils.cConversions.sysStringToInt(Numero.Text), Filial.Text, Convert.ToInt16(Copias.Text), Report.Text);
+            }
+            catch (Exception ex)
+            {
+                cUtils.ShowInfo("Erro a imprimir: " + ex.Message, "Imprimir");
+            }
         }
 
         private void Imprimir_Doc(string TipoDoc, string Serie, int NumeroDoc, string Filial, short Copias, string Report)
@@ -410,7 +417,14 @@ namespace Driver_GALDERO_V40
         {
             if (COMPANY_CB.SelectedIndex > -1)
             {
-                Change_Company();
+                try
+                {
+                    Change_Company();
+                }
+                catch (Exception ex)
+                {
+                    cUtils.ShowWarning(ex.Message, "Aviso");
+                }
             }
         }
 
@@ -446,7 +460,7 @@ namespace Driver_GALDERO_V40
                 cUtils.ShowWarning("Erro a ligar à base de dados do ERP " + KappsUtils.cAppUtils.BD + Environment.NewLine + Result, "Aviso");
             }
 
-            if (cAppUtils.ERP != "")
+            if (!string.IsNullOrEmpty(cAppUtils.ERP))
                 ERPCB.SelectedIndex = Convert.ToInt32(cAppUtils.ERP);
             else
             {
