@@ -110,12 +110,12 @@ namespace Driver_GALDERO_V40
                         DataTable rsQuery = KappsUtils.cDatabase.ERP_RunQryWithResult(Query, out result);
                         if (result != "")
                         {
-                            cAppUtils.AddLog("Erro a verificar a seccao/série configurada no backoffice!", Query, 1, ref sLogError, true, true, false);
+                            cAppUtils.AddLog("Erro a verificar a seccao/série configurada no backoffice!", Query, cConst.MAIN_METHOD, ref sLogError, true, true, false);
                             throw new Exception(result);
                         }
                         if (rsQuery.Rows.Count == 0)
                         {
-                            cAppUtils.AddLog("Erro a verificar a seccao/série configurada no backoffice!", Query, 1, ref sLogError, true, true, false);
+                            cAppUtils.AddLog("Erro a verificar a seccao/série configurada no backoffice!", Query, cConst.MAIN_METHOD, ref sLogError, true, true, false);
                             cUtils.ShowWarning("Não configurou uma seccao/série no backoffice.", "Validar Secção/Série");
                         }
                         else
@@ -156,13 +156,13 @@ namespace Driver_GALDERO_V40
                         else
                         {
                             i = 12;
-                            cAppUtils.AddLog("Erro a Inicializar a API", result, 4, ref sLogError, true, true, false);
+                            cAppUtils.AddLog("Erro a Inicializar a API", result, cConst.ERPPRI10, ref sLogError, true, true, false);
                             throw new Exception(result);
                         }
                         break;
 
                     case 3:
-                        cAppUtils.AddLog("A Inicializar a API", "", 5, ref sLogError, true, false, false);
+                        cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPSAGE100C, ref sLogError, true, false, false);
 
                         if (Sage100c.Sage100c.pInitAPI(ref result))
                         {
@@ -177,7 +177,7 @@ namespace Driver_GALDERO_V40
                                 result = result + Environment.NewLine + Environment.NewLine + "Verifique se o utilizador está com a sessão aberta NO ERP (Limite 1 utilizador)";
                             }
 
-                            cAppUtils.AddLog("Erro a Inicializar a API", result, 5, ref sLogError, true, true, false);
+                            cAppUtils.AddLog("Erro a Inicializar a API", result, cConst.ERPSAGE100C, ref sLogError, true, true, false);
                             throw new Exception(result);
                         }
                         break;
@@ -207,14 +207,14 @@ namespace Driver_GALDERO_V40
                         else
                         {
                             i = 12;
-                            cAppUtils.AddLog("Erro a Inicializar a API", result, 8, ref sLogError, true, true, false);
+                            cAppUtils.AddLog("Erro a Inicializar a API", result, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true, false);
                             throw new Exception(result);
                         }
                         break;
 
 
                     case 8:
-                        cAppUtils.AddLog("A Inicializar a API", "", 9, ref sLogError, true, false, false);
+                        cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET19, ref sLogError, true, false, false);
                         if (Eticadata19.Eticadata19.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA,
                                             cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP,
                                             cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref result))
@@ -225,13 +225,13 @@ namespace Driver_GALDERO_V40
                         else
                         {
                             i = 12;
-                            cAppUtils.AddLog("Erro a Inicializar a API", result, 9, ref sLogError, true, true, false);
+                            cAppUtils.AddLog("Erro a Inicializar a API", result, cConst.ERPET19, ref sLogError, true, true, false);
                             throw new Exception(result);
                         }
                         break;
 
                     case 9:
-                        cAppUtils.AddLog("A Inicializar a API", "", 12, ref sLogError, true, false, false);
+                        cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET2223, ref sLogError, true, false, false);
                         if (Eticadata22.Eticadata22.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA,
                                             cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP,
                                             cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref result))
@@ -242,7 +242,7 @@ namespace Driver_GALDERO_V40
                         else
                         {
                             i = 12;
-                            cAppUtils.AddLog("Erro a Inicializar a API", result, 12, ref sLogError, true, true, false);
+                            cAppUtils.AddLog("Erro a Inicializar a API", result, cConst.ERPET2223, ref sLogError, true, true, false);
                             throw new Exception(result);
                         }
 
@@ -376,7 +376,7 @@ namespace Driver_GALDERO_V40
         private void Imprimir_Doc(string TipoDoc, string Serie, int NumeroDoc, string Filial, short Copias, string Report)
         {
 
-            cAppUtils.AddLog("Debug", "A imprimir via param", 1, ref sLogError, false, false, false);
+            cAppUtils.AddLog("Debug", "A imprimir via param", cConst.MAIN_METHOD, ref sLogError, false, false, false);
 
             string Result = "";
 
@@ -398,9 +398,9 @@ namespace Driver_GALDERO_V40
             if (cAppUtils.sDocTipo.ToUpper() == "imp".ToUpper())
             {
                 if (Result != "")
-                    cAppUtils.AddLog("Erro a imprimir: ", Result, 4, ref sLogError, true, true, false);
+                    cAppUtils.AddLog("Erro a imprimir: ", Result, cConst.ERPPRI10, ref sLogError, true, true, false);
                 else
-                    cAppUtils.AddLog("Documento impresso", "", 4, ref sLogError, true, false, false);
+                    cAppUtils.AddLog("Documento impresso", "", cConst.ERPPRI10, ref sLogError, true, false, false);
 
             }
             else

@@ -86,13 +86,13 @@ namespace Driver_GALDERO_V40
                             sQuery1 = sQuery1 + "WHERE " + sOrigStampHeader + " = '" + SqlLiteral(cAppUtils.sInternalStamp) + "' and Syncr<>'S'";
                         }
 
-                        cAppUtils.AddLog("A listar os dados para integrar a contagem", sQuery, 1, ref sLogError, true, false);
+                        cAppUtils.AddLog("A listar os dados para integrar a contagem", sQuery, cConst.MAIN_METHOD, ref sLogError, true, false);
 
                         cAppUtils.dtkCabInventarios = cDatabase.ERP_RunQryWithResult(sQuery, out sMsg);
 
                         if (sMsg != "")
                         {
-                            cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery, 1, ref sLogError, true, true);
+                            cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery, cConst.MAIN_METHOD, ref sLogError, true, true);
                             throw new Exception(sMsg);
                         }
 
@@ -104,7 +104,7 @@ namespace Driver_GALDERO_V40
 
                                 if (sMsg != "")
                                 {
-                                    cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery1, 1, ref sLogError, true, true);
+                                    cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery1, cConst.MAIN_METHOD, ref sLogError, true, true);
                                     throw new Exception(sMsg);
                                 }
                             }
@@ -127,7 +127,7 @@ namespace Driver_GALDERO_V40
 
                             if (sMsg != "")
                             {
-                                cAppUtils.AddLog("Erro a  verificar o parâmetro de reserva de quantidade!", sQueryReserva, 1, ref sLogError, true, true);
+                                cAppUtils.AddLog("Erro a  verificar o parâmetro de reserva de quantidade!", sQueryReserva, cConst.MAIN_METHOD, ref sLogError, true, true);
                                 throw new Exception(sMsg);
                             }
 
@@ -168,10 +168,10 @@ namespace Driver_GALDERO_V40
                             {
                                 case 8:
                                     iResult = 0;
-                                    cAppUtils.AddLog("A Inicializar a API", "", 9, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET19, ref sLogError, true, false);
                                     if (Eticadata19.Eticadata19.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA, cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP, cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 9, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPET19, ref sLogError, true, false);
 
                                         // O DOCUMENTO DE CONTAGEM PODE SER ASSISTIDO E TER OUTRO DOCUMENTO PARA CONTAR.
                                         if (eTipoContagem == 2)
@@ -181,7 +181,7 @@ namespace Driver_GALDERO_V40
 
                                             if (sMsg != "")
                                             {
-                                                cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery1, 1, ref sLogError, true, true);
+                                                cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery1, cConst.MAIN_METHOD, ref sLogError, true, true);
                                                 throw new Exception(sMsg);
                                             }
 
@@ -220,14 +220,14 @@ namespace Driver_GALDERO_V40
 
                                             if (sMsg != "")
                                             {
-                                                cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery_2, 9, ref sLogError, true, true);
+                                                cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery_2, cConst.ERPET19, ref sLogError, true, true);
                                                 throw new Exception(sMsg);
                                             }
 
                                             if (!(cAppUtils.dtkCabInventarios != null && cAppUtils.dtkCabInventarios.Rows.Count > 0))
                                             {
                                                 iResult = 4; sMsg = "Documento sem linhas";
-                                                cAppUtils.AddLog("Documento sem linhas", "", 9, ref sLogError, true, true);
+                                                cAppUtils.AddLog("Documento sem linhas", "", cConst.ERPET19, ref sLogError, true, true);
                                                 throw new Exception(sMsg);
                                             }
 
@@ -240,7 +240,7 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 5;
-                                                    cAppUtils.AddLog(sMsg, sQuery_2, 9, ref sLogError, true, true);
+                                                    cAppUtils.AddLog(sMsg, sQuery_2, cConst.ERPET19, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                             }
@@ -249,12 +249,12 @@ namespace Driver_GALDERO_V40
                                         if (sMsg != "")
                                         {
                                             iResult = 2;
-                                            cAppUtils.AddLog("Erro na integração", sMsg, 9, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPET19, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
                                         else
                                         {
-                                            cAppUtils.AddLog("Fim da integração", "", 9, ref sLogError, true, false);
+                                            cAppUtils.AddLog("Fim da integração", "", cConst.ERPET19, ref sLogError, true, false);
                                         }
 
                                         Eticadata19.Eticadata19.pDisposeAPI();
@@ -262,7 +262,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 12;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 9, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPET19, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
@@ -276,11 +276,11 @@ namespace Driver_GALDERO_V40
                                     break;
                                 case 9:
                                     iResult = 0;
-                                    cAppUtils.AddLog("A Inicializar a API", "", 12, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET2223, ref sLogError, true, false);
                                     if (Eticadata22.Eticadata22.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA, cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP, cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMsg))
                                     {
                                         
-                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 12, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPET2223, ref sLogError, true, false);
 
                                         // O DOCUMENTO DE CONTAGEM PODE SER ASSISTIDO E TER OUTRO DOCUMENTO PARA CONTAR.
                                         if (eTipoContagem == 2)
@@ -290,7 +290,7 @@ namespace Driver_GALDERO_V40
 
                                             if (sMsg != "")
                                             {
-                                                cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery1, 1, ref sLogError, true, true);
+                                                cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery1, cConst.MAIN_METHOD, ref sLogError, true, true);
                                                 throw new Exception(sMsg);
                                             }
 
@@ -330,14 +330,14 @@ namespace Driver_GALDERO_V40
 
                                             if (sMsg != "")
                                             {
-                                                cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery_2, 12, ref sLogError, true, true);
+                                                cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery_2, cConst.ERPET2223, ref sLogError, true, true);
                                                 throw new Exception(sMsg);
                                             }
 
                                             if (!(cAppUtils.dtkCabInventarios != null && cAppUtils.dtkCabInventarios.Rows.Count > 0))
                                             {
                                                 iResult = 4; sMsg = "Documento sem linhas";
-                                                cAppUtils.AddLog("Documento sem linhas", "", 12, ref sLogError, true, true);
+                                                cAppUtils.AddLog("Documento sem linhas", "", cConst.ERPET2223, ref sLogError, true, true);
                                                 throw new Exception(sMsg);
                                             }
 
@@ -350,7 +350,7 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 5;
-                                                    cAppUtils.AddLog(sMsg, sQuery_2, 12, ref sLogError, true, true);
+                                                    cAppUtils.AddLog(sMsg, sQuery_2, cConst.ERPET2223, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                             }
@@ -360,12 +360,12 @@ namespace Driver_GALDERO_V40
                                         if (sMsg != "")
                                         {
                                             iResult = 2;
-                                            cAppUtils.AddLog("Erro na integração", sMsg, 12, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPET2223, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
                                         else
                                         {
-                                            cAppUtils.AddLog("Fim da integração", "", 12, ref sLogError, true, false);
+                                            cAppUtils.AddLog("Fim da integração", "", cConst.ERPET2223, ref sLogError, true, false);
                                         }
 
                                         Eticadata22.Eticadata22.pDisposeAPI();
@@ -373,7 +373,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 12;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 12, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPET2223, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
@@ -387,22 +387,22 @@ namespace Driver_GALDERO_V40
                                     break;
                                 case 2:
                                     iResult = 0;
-                                    cAppUtils.AddLog("A Inicializar a API", "", 4, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPPRI10, ref sLogError, true, false);
                                     if (Primavera9.Primavera9.pInitAPI(ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 4, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPPRI10, ref sLogError, true, false);
                                         Primavera9.Primavera9.pInventario(cAppUtils.dtkCabInventarios, cAppUtils.dtkLinInventarios, eTipoContagem, ref sMsg);
 
 
                                         if (sMsg != "")
                                         {
                                             iResult = 2;
-                                            cAppUtils.AddLog("Erro na integração", sMsg, 4, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
                                         else
                                         {
-                                            cAppUtils.AddLog("Fim da integração", "", 4, ref sLogError, true, false);
+                                            cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10, ref sLogError, true, false);
                                         }
 
                                         Primavera9.Primavera9.pDisposeAPI();
@@ -410,7 +410,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 12;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 4, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPPRI10, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
@@ -420,27 +420,27 @@ namespace Driver_GALDERO_V40
                                     break;
                                 case 3:
                                     iResult = 0;
-                                    cAppUtils.AddLog("A Inicializar a API", "", 5, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                     if (Sage100c.Sage100c.pInitAPI(ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 5, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                         Sage100c.Sage100c.pInventario(cAppUtils.dtkCabInventarios, cAppUtils.dtkLinInventarios, sCampoCodSerie, sCampoCodStockDescrepante, sCodigoIDcontagem, sCampoCodExercicio, eTipoContagem, ref sMsg);
                                         if (sMsg != "")
                                         {
                                             iResult = 2;
-                                            cAppUtils.AddLog("Erro na integração", sMsg, 5, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPSAGE100C, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
                                         else
                                         {
-                                            cAppUtils.AddLog("Fim da integração", "", 5, ref sLogError, true, false);
+                                            cAppUtils.AddLog("Fim da integração", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                         }
                                         Sage100c.Sage100c.pDisposeAPI();
                                     }
                                     else
                                     {
                                         iResult = 12;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 5, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPSAGE100C, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
@@ -504,21 +504,21 @@ namespace Driver_GALDERO_V40
                                     break;
                                 case 6:
                                     iResult = 0;
-                                    cAppUtils.AddLog("A Inicializar a API", "", 8, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                     if (Primavera10.Primavera10.pInitAPI(ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 8, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                         Primavera10.Primavera10.pInventario(cAppUtils.dtkCabInventarios, cAppUtils.dtkLinInventarios, eTipoContagem, ref sMsg);
 
                                         if (sMsg != "")
                                         {
                                             iResult = 2;
-                                            cAppUtils.AddLog("Erro na integração", sMsg, 8, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
                                         else
                                         {
-                                            cAppUtils.AddLog("Fim da integração", "", 8, ref sLogError, true, false);
+                                            cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                         }
 
                                         Primavera10.Primavera10.pDisposeAPI();
@@ -526,7 +526,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 12;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 8, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
@@ -542,7 +542,7 @@ namespace Driver_GALDERO_V40
                         else
                         {
                             sMsg = "Documento não encontrado!";
-                            cAppUtils.AddLog(sMsg, sQuery, 1, ref sLogError, true);
+                            cAppUtils.AddLog(sMsg, sQuery, cConst.MAIN_METHOD, ref sLogError, true);
                             throw new Exception(sMsg);
                         }
                     }
@@ -561,7 +561,7 @@ namespace Driver_GALDERO_V40
 
                         if (sMsg != "")
                         {
-                            cAppUtils.AddLog("Erro a listar os dados dos campos de utilizador", sQuery1, 1, ref sLogError, true, true);
+                            cAppUtils.AddLog("Erro a listar os dados dos campos de utilizador", sQuery1, cConst.MAIN_METHOD, ref sLogError, true, true);
                             throw new Exception(sMsg);
                         }
 
@@ -1187,7 +1187,7 @@ namespace Driver_GALDERO_V40
 
                         if (sMsg != "")
                         {
-                            cAppUtils.AddLog("Erro a verificar os parâmetros do utilizador!", sQueryParametros, 1, ref sLogError, true, true);
+                            cAppUtils.AddLog("Erro a verificar os parâmetros do utilizador!", sQueryParametros, cConst.MAIN_METHOD, ref sLogError, true, true);
                             throw new Exception(sMsg);
                         }
 
@@ -1287,13 +1287,13 @@ namespace Driver_GALDERO_V40
                         }
 
 
-                        cAppUtils.AddLog("A listar os dados para integrar", sQuery, 1, ref sLogError, true);
+                        cAppUtils.AddLog("A listar os dados para integrar", sQuery, cConst.MAIN_METHOD, ref sLogError, true);
 
                         cAppUtils.dtklinhas = cDatabase.ERP_RunQryWithResult(sQuery, out sMsg);
 
                         if (sMsg != "")
                         {
-                            cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery, 1, ref sLogError, true, true);
+                            cAppUtils.AddLog("Erro a  listar os dados para integrar", sQuery, cConst.MAIN_METHOD, ref sLogError, true, true);
                             throw new Exception(sMsg);
                         }
 
@@ -1333,14 +1333,14 @@ namespace Driver_GALDERO_V40
                                     {
                                         iResult = 15;
                                         sMsg = "[Linha: Nome do campo de utilizador onde vai integrar] em vez do nome tem que indicar o index de 1 a 10" + Environment.NewLine + oEx.Message;
-                                        cAppUtils.AddLog("Erro no Parâmetro", sMsg, 9, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro no Parâmetro", sMsg, cConst.ERPET19, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
-                                    cAppUtils.AddLog("A Inicializar a API", "", 9, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET19, ref sLogError, true, false);
                                     if (Eticadata19.Eticadata19.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA, cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP, cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", 9, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPET19, ref sLogError, true, false);
                                         Eticadata19.Eticadata19.pTipoDocIntegrar(cAppUtils.sTipoDoc, ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bStock, ref sMsg);
 
                                         bool bLastLine = false;
@@ -1361,7 +1361,7 @@ namespace Driver_GALDERO_V40
 
                                         if ((cAppUtils.sCFType.ToUpper() == "C") || (cAppUtils.sCFType.ToUpper() == "F") || (cAppUtils.sCFType.ToUpper() == "S"))
                                         {
-                                            cAppUtils.AddLog("A iniciar a integração", "", 9, ref sLogError, true, false);
+                                            cAppUtils.AddLog("A iniciar a integração", "", cConst.ERPET19, ref sLogError, true, false);
                                             if (cAppUtils.sCFType.ToUpper() == "C")
                                             {
                                                 if (cAppUtils.bEncomendas)
@@ -1381,12 +1381,12 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 9, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPET19, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 9, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPET19, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
@@ -1397,12 +1397,12 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 9, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPET19, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 9, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPET19, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "S")
@@ -1425,15 +1425,15 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 9, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPET19, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 9, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPET19, ref sLogError, true, false);
                                                 }
                                             }
-                                            else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), 9, ref sLogError, true, true);
+                                            else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPET19, ref sLogError, true, true);
 
                                             if (cAppUtils.sFecha == "F" && cAppUtils.sDocTipo.ToUpper() == "DCO" && (cAppUtils.sCFType.ToUpper() == "C" || cAppUtils.sCFType.ToUpper() == "F"))
                                             {
@@ -1449,7 +1449,7 @@ namespace Driver_GALDERO_V40
                                         else
                                         {
                                             iResult = 11;
-                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, 9, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, cConst.ERPET19, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
 
@@ -1458,7 +1458,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 14;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 9, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPET19, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
                                     if (bAuto) pEndProcess(iResult);
@@ -1485,14 +1485,14 @@ namespace Driver_GALDERO_V40
                                     {
                                         iResult = 15;
                                         sMsg = "[Linha: Nome do campo de utilizador onde vai integrar] em vez do nome tem que indicar o index de 1 a 10" + Environment.NewLine + oEx.Message;
-                                        cAppUtils.AddLog("Erro no Parâmetro", sMsg, 12, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro no Parâmetro", sMsg, cConst.ERPET2223, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
-                                    cAppUtils.AddLog("A Inicializar a API", "", 12, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET2223, ref sLogError, true, false);
                                     if (Eticadata22.Eticadata22.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA, cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP, cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", 12, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPET2223, ref sLogError, true, false);
                                         Eticadata22.Eticadata22.pTipoDocIntegrar(cAppUtils.sTipoDoc, ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bStock, ref sMsg);
 
                                         bool bLastLine = false;
@@ -1514,7 +1514,7 @@ namespace Driver_GALDERO_V40
 
                                         if ((cAppUtils.sCFType.ToUpper() == "C") || (cAppUtils.sCFType.ToUpper() == "F") || (cAppUtils.sCFType.ToUpper() == "S"))
                                         {
-                                            cAppUtils.AddLog("A iniciar a integração", "", 12, ref sLogError, true, false);
+                                            cAppUtils.AddLog("A iniciar a integração", "", cConst.ERPET2223, ref sLogError, true, false);
                                             if (cAppUtils.sCFType.ToUpper() == "C")
                                             {
                                                 if (cAppUtils.bEncomendas)
@@ -1533,12 +1533,12 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 12, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPET2223, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 12, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPET2223, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
@@ -1549,12 +1549,12 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 12, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPET2223, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 12, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPET2223, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "S")
@@ -1577,15 +1577,15 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 12, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPET2223, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 12, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPET2223, ref sLogError, true, false);
                                                 }
                                             }
-                                            else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), 12, ref sLogError, true, true);
+                                            else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPET2223, ref sLogError, true, true);
 
                                             if (cAppUtils.sFecha == "F" && cAppUtils.sDocTipo.ToUpper() == "DCO" && (cAppUtils.sCFType.ToUpper() == "C" || cAppUtils.sCFType.ToUpper() == "F"))
                                             {
@@ -1601,7 +1601,7 @@ namespace Driver_GALDERO_V40
                                         else
                                         {
                                             iResult = 11;
-                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, 12, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, cConst.ERPET2223, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
 
@@ -1610,7 +1610,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 14;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 12, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPET2223, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
                                     if (bAuto) pEndProcess(iResult);
@@ -1620,119 +1620,119 @@ namespace Driver_GALDERO_V40
                                     break;
                                 case 2:
                                     iResult = 0;
-                                    cAppUtils.AddLog("A Inicializar a API", "", 4, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPPRI10, ref sLogError, true, false);
                                     if (Primavera9.Primavera9.pInitAPI(ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", 4, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPPRI10, ref sLogError, true, false);
                                         Primavera9.Primavera9.pTipoDocIntegrar(ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bInternos, ref cAppUtils.bStock, ref sMsg);
 
                                         if ((cAppUtils.sCFType.ToUpper() == "C") || (cAppUtils.sCFType.ToUpper() == "F") || (cAppUtils.sCFType.ToUpper() == "S") || (cAppUtils.sCFType.ToUpper() == "I"))
                                         {
-                                            cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 4, ref sLogError, true, false);
-                                            cAppUtils.AddLog("Debug", "CFType = " + cAppUtils.sCFType.ToUpper(), 1, ref sLogError, false, false);
+                                            cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPPRI10, ref sLogError, true, false);
+                                            cAppUtils.AddLog("Debug", "CFType = " + cAppUtils.sCFType.ToUpper(), cConst.MAIN_METHOD, ref sLogError, false, false);
                                             if (cAppUtils.sCFType.ToUpper() == "C")
                                             {
                                                 if (cAppUtils.bEncomendas || cAppUtils.bVendas)
                                                 {
-                                                    cAppUtils.AddLog("Debug", "Z1", 1, ref sLogError, false, false);
+                                                    cAppUtils.AddLog("Debug", "Z1", cConst.MAIN_METHOD, ref sLogError, false, false);
                                                     Primavera9.Primavera9.pDocVendas(cAppUtils.dtklinhas, cAppUtils.sReserva, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 }
                                                 else if (cAppUtils.bInternos)
                                                 {
-                                                    cAppUtils.AddLog("Debug", "Z2", 1, ref sLogError, false, false);
+                                                    cAppUtils.AddLog("Debug", "Z2", cConst.MAIN_METHOD, ref sLogError, false, false);
                                                     Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", 4, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 2;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 4, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 4, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
                                             {
                                                 if (cAppUtils.bEncomendas || cAppUtils.bCompras)
                                                 {
-                                                    cAppUtils.AddLog("Debug", "Z3", 1, ref sLogError, false, false);
+                                                    cAppUtils.AddLog("Debug", "Z3", cConst.MAIN_METHOD, ref sLogError, false, false);
                                                     Primavera9.Primavera9.pDocCompras(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 }
                                                 else if (cAppUtils.bInternos)
                                                 {
-                                                    cAppUtils.AddLog("Debug", "Z4", 1, ref sLogError, false, false);
+                                                    cAppUtils.AddLog("Debug", "Z4", cConst.MAIN_METHOD, ref sLogError, false, false);
                                                     Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", 4, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 4, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 4, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "S")
                                             {
                                                 if (cAppUtils.bStock)
                                                 {
-                                                    cAppUtils.AddLog("Debug", "Z5", 1, ref sLogError, false, false);
+                                                    cAppUtils.AddLog("Debug", "Z5", cConst.MAIN_METHOD, ref sLogError, false, false);
                                                     Primavera9.Primavera9.pDocStock(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", 4, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 4, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 4, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "I")
                                             {
                                                 if (cAppUtils.bInternos)
                                                 {
-                                                    cAppUtils.AddLog("Debug", "Z6", 1, ref sLogError, false, false);
+                                                    cAppUtils.AddLog("Debug", "Z6", cConst.MAIN_METHOD, ref sLogError, false, false);
                                                     Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 }
-                                                else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), 4, ref sLogError, true, true);
+                                                else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPPRI10, ref sLogError, true, true);
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 4, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 4, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10, ref sLogError, true, false);
                                                 }
                                             }
                                         }
                                         else
                                         {
                                             iResult = 11;
-                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, 4, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, cConst.ERPPRI10, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
 
@@ -1741,7 +1741,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 12;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 4, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPPRI10, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
@@ -1754,15 +1754,15 @@ namespace Driver_GALDERO_V40
                                     string sMoeda = "";
                                     string sSeccao = "";
 
-                                    cAppUtils.AddLog("A Inicializar a API", "", 5, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                     if (Sage100c.Sage100c.pInitAPI(ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", 5, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                         Sage100c.Sage100c.pTipoDocIntegrar(ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bInternos, ref cAppUtils.bStock, ref sMsg);
 
                                         if ((cAppUtils.sCFType.ToUpper() == "C") || (cAppUtils.sCFType.ToUpper() == "F") || (cAppUtils.sCFType.ToUpper() == "S") || (cAppUtils.sCFType.ToUpper() == "T"))
                                         {
-                                            cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 5, ref sLogError, true, false);
+                                            cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPSAGE100C, ref sLogError, true, false);
 
                                             string sQueryReserva = "SELECT par.ParameterValue, par.ParameterID FROM u_Kapps_Parameters par WHERE par.ParameterID IN('SETOR','MOEDA') ";
                                             sQueryReserva += "and par.ParameterType = 'GENERAL' ";
@@ -1772,7 +1772,7 @@ namespace Driver_GALDERO_V40
 
                                             if (sMsg != "")
                                             {
-                                                cAppUtils.AddLog("Erro a  verificar o parâmetro de reserva de quantidade!", sQueryReserva, 1, ref sLogError, true, true);
+                                                cAppUtils.AddLog("Erro a  verificar o parâmetro de reserva de quantidade!", sQueryReserva, cConst.MAIN_METHOD, ref sLogError, true, true);
                                                 throw new Exception(sMsg);
                                             }
 
@@ -1809,19 +1809,19 @@ namespace Driver_GALDERO_V40
                                                 if (cAppUtils.bEncomendas || cAppUtils.bVendas) Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, iCampoLocalOrigem, 2, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", 5, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPSAGE100C, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
 
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 2;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 5, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPSAGE100C, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 5, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
@@ -1831,12 +1831,12 @@ namespace Driver_GALDERO_V40
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 5, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPSAGE100C, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 5, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "S" || cAppUtils.sCFType.ToUpper() == "T")
@@ -1845,27 +1845,27 @@ namespace Driver_GALDERO_V40
                                                 else if (cAppUtils.bStock && cAppUtils.sCFType.ToUpper() == "T") Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, 1, 4, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", 5, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPSAGE100C, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
 
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 5, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPSAGE100C, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 5, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                                 }
                                             }
-                                            else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), 5, ref sLogError, true, true);
+                                            else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPSAGE100C, ref sLogError, true, true);
                                         }
                                         else
                                         {
                                             iResult = 11;
-                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, 5, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, cConst.ERPSAGE100C, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
                                         Sage100c.Sage100c.pDisposeAPI();
@@ -1873,7 +1873,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 12;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 5, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPSAGE100C, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
@@ -1900,7 +1900,7 @@ namespace Driver_GALDERO_V40
 
                                         if (sMsg != "")
                                         {
-                                            cAppUtils.AddLog("Erro a verificar parâmetros moeda e regime de iva!", sQueryReserva, 1, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro a verificar parâmetros moeda e regime de iva!", sQueryReserva, cConst.MAIN_METHOD, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
 
@@ -2021,7 +2021,7 @@ namespace Driver_GALDERO_V40
 
                                         if (sMsg != "")
                                         {
-                                            cAppUtils.AddLog("Erro a verificar parâmetro moeda!", sQueryReservaSage, 1, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro a verificar parâmetro moeda!", sQueryReservaSage, cConst.MAIN_METHOD, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
 
@@ -2120,15 +2120,15 @@ namespace Driver_GALDERO_V40
                                     break;
                                 case 6:
                                     iResult = 0;
-                                    cAppUtils.AddLog("A Inicializar a API", "", 8, ref sLogError, true, false);
+                                    cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                     if (Primavera10.Primavera10.pInitAPI(ref sMsg))
                                     {
-                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", 8, ref sLogError, true, false);
+                                        cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                         Primavera10.Primavera10.pTipoDocIntegrar(ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bInternos, ref cAppUtils.bStock, ref sMsg);
 
                                         if ((cAppUtils.sCFType.ToUpper() == "C") || (cAppUtils.sCFType.ToUpper() == "F") || (cAppUtils.sCFType.ToUpper() == "S") || (cAppUtils.sCFType.ToUpper() == "I"))
                                         {
-                                            cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 8, ref sLogError, true, false);
+                                            cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
 
                                             if (cAppUtils.sCFType.ToUpper() == "C")
                                             {
@@ -2139,18 +2139,18 @@ namespace Driver_GALDERO_V40
                                                 else if (cAppUtils.bInternos) Primavera10.Primavera10.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", 8, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 2;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 8, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 8, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
@@ -2159,19 +2159,19 @@ namespace Driver_GALDERO_V40
                                                 else if (cAppUtils.bInternos) Primavera10.Primavera10.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", 8, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
 
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 8, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 8, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "S")
@@ -2179,19 +2179,19 @@ namespace Driver_GALDERO_V40
                                                 if (cAppUtils.bStock) Primavera10.Primavera10.pDocStock(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", 8, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
 
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
-                                                    cAppUtils.AddLog("Erro na integração", sMsg, 8, ref sLogError, true, true);
+                                                    cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                                     throw new Exception(sMsg);
                                                 }
                                                 else
                                                 {
-                                                    cAppUtils.AddLog("Fim da integração", "", 8, ref sLogError, true, false);
+                                                    cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                                 }
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "I")
@@ -2203,21 +2203,21 @@ namespace Driver_GALDERO_V40
                                                     if (sMsg != "")
                                                     {
                                                         iResult = 3;
-                                                        cAppUtils.AddLog("Erro na integração", sMsg, 8, ref sLogError, true, true);
+                                                        cAppUtils.AddLog("Erro na integração", sMsg, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                                         throw new Exception(sMsg);
                                                     }
                                                     else
                                                     {
-                                                        cAppUtils.AddLog("Fim da integração", "", 8, ref sLogError, true, false);
+                                                        cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                                     }
                                                 }
-                                                else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), 8, ref sLogError, true, true);
+                                                else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                             }
                                         }
                                         else
                                         {
                                             iResult = 11;
-                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, 8, ref sLogError, true, true);
+                                            cAppUtils.AddLog("Erro ao verificar o tipo de documento", sMsg, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                             throw new Exception(sMsg);
                                         }
 
@@ -2226,7 +2226,7 @@ namespace Driver_GALDERO_V40
                                     else
                                     {
                                         iResult = 12;
-                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, 8, ref sLogError, true, true);
+                                        cAppUtils.AddLog("Erro a Inicializar a API", sMsg, cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
                                         throw new Exception(sMsg);
                                     }
 
@@ -2265,7 +2265,7 @@ namespace Driver_GALDERO_V40
                 if (iResult == 0)
                 {
                     iResult = 3;
-                    cAppUtils.AddLog("Erro de Integração", sMsg, 1, ref sLogError, false, true);
+                    cAppUtils.AddLog("Erro de Integração", sMsg, cConst.MAIN_METHOD, ref sLogError, false, true);
                 }
 
                 if (bAuto) pEndProcess(iResult);
