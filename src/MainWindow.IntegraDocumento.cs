@@ -548,7 +548,7 @@ namespace Driver_GALDERO_V40
                     }
                     else
                     {
-                        string sCampoSubEntidade = "";
+                        string sOrdemIntegracao = "";
 
                         sQuery1 = "SELECT ParameterValue, ParameterID FROM u_Kapps_Parameters ";
                         sQuery1 = sQuery1 + "WHERE ParameterGroup = '" + SqlLiteral(cAppUtils.sProcessIDSelecionado) + "' ";
@@ -1136,7 +1136,7 @@ namespace Driver_GALDERO_V40
                                         if (oRw[0].ToString() == "1") cAppUtils.bContinua_AT_Error = true;
                                         break;
                                     case "ORDER_INTEGRATION":
-                                        sCampoSubEntidade = oRw[0].ToString();
+                                        sOrdemIntegracao = oRw[0].ToString();
                                         break;
                                     case "LINHA_MANTER":
                                         if (oRw[0].ToString() == "1") cAppUtils.bLinha_Manter = true;
@@ -1258,7 +1258,7 @@ namespace Driver_GALDERO_V40
                             case "PKT":
                             case "OUT":
                             case "LOAD":
-                                switch (sCampoSubEntidade)
+                                switch (sOrdemIntegracao)
                                 {
                                     case "0":
                                         sQuery += "ORDER BY StampBo, MovDate,MovTime";
@@ -1882,7 +1882,7 @@ namespace Driver_GALDERO_V40
                                     break;
                                 case 4:
                                     iResult = 0;
-                                    string sSeccaoSendys = "";
+                                    string sRegimeIvaSendys = "";
                                     string sMoedaSendys = "";
 
                                     cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", 6, ref sLogError, true, false);
@@ -1912,7 +1912,7 @@ namespace Driver_GALDERO_V40
                                                     sMoedaSendys = oRow[0].ToString();
                                                     break;
                                                 case "REGIME_IVA":
-                                                    sSeccaoSendys = oRow[0].ToString();
+                                                    sRegimeIvaSendys = oRow[0].ToString();
                                                     break;
                                             }
 
@@ -1920,7 +1920,7 @@ namespace Driver_GALDERO_V40
 
                                         if (cAppUtils.sCFType.ToUpper() == "C")
                                         {
-                                            if (cAppUtils.bEncomendas || cAppUtils.bVendas) Sendys.Sendys.pDocVendas(cAppUtils.dtklinhas, sMoedaSendys, sSeccaoSendys, ref sMsg);
+                                            if (cAppUtils.bEncomendas || cAppUtils.bVendas) Sendys.Sendys.pDocVendas(cAppUtils.dtklinhas, sMoedaSendys, sRegimeIvaSendys, ref sMsg);
                                             else
                                             {
                                                 cAppUtils.AddLog("Erro na integração", "Não detetou documento", 6, ref sLogError, true, true);
@@ -1940,7 +1940,7 @@ namespace Driver_GALDERO_V40
                                         }
                                         else if (cAppUtils.sCFType.ToUpper() == "F")
                                         {
-                                            if (cAppUtils.bEncomendas || cAppUtils.bCompras) Sendys.Sendys.pDocCompras(cAppUtils.dtklinhas, sMoedaSendys, sSeccaoSendys, ref sMsg);
+                                            if (cAppUtils.bEncomendas || cAppUtils.bCompras) Sendys.Sendys.pDocCompras(cAppUtils.dtklinhas, sMoedaSendys, sRegimeIvaSendys, ref sMsg);
                                             else
                                             {
                                                 cAppUtils.AddLog("Erro na integração", "Não detetou documento", 6, ref sLogError, true, true);
