@@ -1299,18 +1299,18 @@ namespace Driver_GALDERO_V40
 
                         if (cAppUtils.dtklinhas != null && cAppUtils.dtklinhas.Rows.Count > 0)
                         {
-                            string[] sNombreCampoCabecalho1 = { sNUField1, sNUField2, sNUField3, sNUField4, sNUField5, sNUField6, sNUField7, sNUField8, sNUField9, sNUField10, sNUField11, sNUField12, sNUField13, sNUField14, sNUField15 };
-                            string[] sNombreCampoLinha1 = { sNULField1, sNULField2, sNULField3, sNULField4, sNULField5, sNULField6, sNULField7, sNULField8, sNULField9, sNULField10, sNULField11, sNULField12, sNULField13, sNULField14, sNULField15 };
+                            string[] sNomeCampoCabecalho = { sNUField1, sNUField2, sNUField3, sNUField4, sNUField5, sNUField6, sNUField7, sNUField8, sNUField9, sNUField10, sNUField11, sNUField12, sNUField13, sNUField14, sNUField15 };
+                            string[] sNomeCampoLinha = { sNULField1, sNULField2, sNULField3, sNULField4, sNULField5, sNULField6, sNULField7, sNULField8, sNULField9, sNULField10, sNULField11, sNULField12, sNULField13, sNULField14, sNULField15 };
 
                             for (int i = 0; i < 15; i++)
                             {
-                                sNombreCampoLinha1[i] = sNombreCampoLinha1[i].ToUpper().Replace("[ipt_ref]".ToUpper(), "");
-                                sNombreCampoLinha1[i] = sNombreCampoLinha1[i].ToUpper().Replace("[ipt_lot]".ToUpper(), "");
-                                sNombreCampoLinha1[i] = sNombreCampoLinha1[i].ToUpper().Replace("[ipt_quantity]".ToUpper(), "");
+                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[ipt_ref]".ToUpper(), "");
+                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[ipt_lot]".ToUpper(), "");
+                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[ipt_quantity]".ToUpper(), "");
                             }
 
-                            string[] sTypeFieldCabecalho1 = { sTypeFieldCab1, sTypeFieldCab2, sTypeFieldCab3, sTypeFieldCab4, sTypeFieldCab5, sTypeFieldCab6, sTypeFieldCab7, sTypeFieldCab8, sTypeFieldCab9, sTypeFieldCab10, sTypeFieldCab11, sTypeFieldCab12, sTypeFieldCab13, sTypeFieldCab14, sTypeFieldCab15 };
-                            string[] sTypeFieldLinha1 = { sTypeFieldLin1, sTypeFieldLin2, sTypeFieldLin3, sTypeFieldLin4, sTypeFieldLin5, sTypeFieldLin6, sTypeFieldLin7, sTypeFieldLin8, sTypeFieldLin9, sTypeFieldLin10, sTypeFieldLin11, sTypeFieldLin12, sTypeFieldLin13, sTypeFieldLin14, sTypeFieldLin15 };
+                            string[] sTypeFieldCabecalho = { sTypeFieldCab1, sTypeFieldCab2, sTypeFieldCab3, sTypeFieldCab4, sTypeFieldCab5, sTypeFieldCab6, sTypeFieldCab7, sTypeFieldCab8, sTypeFieldCab9, sTypeFieldCab10, sTypeFieldCab11, sTypeFieldCab12, sTypeFieldCab13, sTypeFieldCab14, sTypeFieldCab15 };
+                            string[] sTypeFieldLinha = { sTypeFieldLin1, sTypeFieldLin2, sTypeFieldLin3, sTypeFieldLin4, sTypeFieldLin5, sTypeFieldLin6, sTypeFieldLin7, sTypeFieldLin8, sTypeFieldLin9, sTypeFieldLin10, sTypeFieldLin11, sTypeFieldLin12, sTypeFieldLin13, sTypeFieldLin14, sTypeFieldLin15 };
 
                             switch (int.Parse(cAppUtils.ERP))
                             {
@@ -1367,7 +1367,7 @@ namespace Driver_GALDERO_V40
                                                 if (cAppUtils.bEncomendas)
                                                 {
                                                     cAppUtils.Elapsed_Time(10, "Cab Ini - pDocEncomendaCliente ");
-                                                    Eticadata19.Eticadata19.pDocEncomendaCliente(cAppUtils.dtklinhas, bLastLine, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                    Eticadata19.Eticadata19.pDocEncomendaCliente(cAppUtils.dtklinhas, bLastLine, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
                                                     cAppUtils.Elapsed_Time(11, "Cab fim");
                                                 }
                                                 else if (cAppUtils.bVendas)
@@ -1391,8 +1391,8 @@ namespace Driver_GALDERO_V40
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
                                             {
-                                                if (cAppUtils.bEncomendas) Eticadata19.Eticadata19.pDocEncomendaFornecedor(cAppUtils.dtklinhas, bLastLine, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
-                                                else if (cAppUtils.bCompras) Eticadata19.Eticadata19.pDocCompra(cAppUtils.dtklinhas, bLastLine, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                if (cAppUtils.bEncomendas) Eticadata19.Eticadata19.pDocEncomendaFornecedor(cAppUtils.dtklinhas, bLastLine, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
+                                                else if (cAppUtils.bCompras) Eticadata19.Eticadata19.pDocCompra(cAppUtils.dtklinhas, bLastLine, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
 
                                                 if (sMsg != "")
                                                 {
@@ -1414,11 +1414,11 @@ namespace Driver_GALDERO_V40
 
                                                     if (sTypeProcess == "TRANSF")
                                                     {
-                                                        Eticadata19.Eticadata19.pDocTRANSF2P(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                        Eticadata19.Eticadata19.pDocTRANSF2P(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
                                                     }
                                                     else
                                                     {
-                                                        Eticadata19.Eticadata19.pDocStock(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                        Eticadata19.Eticadata19.pDocStock(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
                                                     }
                                                 }
 
@@ -1520,13 +1520,13 @@ namespace Driver_GALDERO_V40
                                                 if (cAppUtils.bEncomendas)
                                                 {
                                                     cAppUtils.Elapsed_Time(10, "Cab Ini - pDocEncomendaCliente ");
-                                                    Eticadata22.Eticadata22.pDocEncomendaCliente(cAppUtils.dtklinhas, bLastLine, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                    Eticadata22.Eticadata22.pDocEncomendaCliente(cAppUtils.dtklinhas, bLastLine, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
                                                     cAppUtils.Elapsed_Time(11, "Cab fim");
                                                 }
                                                 else if (cAppUtils.bVendas)
                                                 {
                                                     cAppUtils.Elapsed_Time(10, "Cab Ini - pDocVenda ");
-                                                    Eticadata22.Eticadata22.pDocVenda(cAppUtils.dtklinhas, bLastLine, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                    Eticadata22.Eticadata22.pDocVenda(cAppUtils.dtklinhas, bLastLine, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
                                                     cAppUtils.Elapsed_Time(11, "Cab fim");
                                                 }
 
@@ -1543,8 +1543,8 @@ namespace Driver_GALDERO_V40
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
                                             {
-                                                if (cAppUtils.bEncomendas) Eticadata22.Eticadata22.pDocEncomendaFornecedor(cAppUtils.dtklinhas, bLastLine, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
-                                                else if (cAppUtils.bCompras) Eticadata22.Eticadata22.pDocCompra(cAppUtils.dtklinhas, bLastLine, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                if (cAppUtils.bEncomendas) Eticadata22.Eticadata22.pDocEncomendaFornecedor(cAppUtils.dtklinhas, bLastLine, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
+                                                else if (cAppUtils.bCompras) Eticadata22.Eticadata22.pDocCompra(cAppUtils.dtklinhas, bLastLine, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
 
                                                 if (sMsg != "")
                                                 {
@@ -1566,11 +1566,11 @@ namespace Driver_GALDERO_V40
                                                     
                                                     if(sTypeProcess == "TRANSF")
                                                     {
-                                                        Eticadata22.Eticadata22.pDocTRANSF2P(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                        Eticadata22.Eticadata22.pDocTRANSF2P(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
                                                     }
                                                     else
                                                     {
-                                                        Eticadata22.Eticadata22.pDocStock(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, sTypeFieldCabecalho1, sTypeFieldLinha1, ref sMsg);
+                                                        Eticadata22.Eticadata22.pDocStock(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, sTypeFieldCabecalho, sTypeFieldLinha, ref sMsg);
                                                     }
                                                 }
 
@@ -1635,12 +1635,12 @@ namespace Driver_GALDERO_V40
                                                 if (cAppUtils.bEncomendas || cAppUtils.bVendas)
                                                 {
                                                     cAppUtils.AddLog("Debug", "Z1", cConst.MAIN_METHOD, ref sLogError, false, false);
-                                                    Primavera9.Primavera9.pDocVendas(cAppUtils.dtklinhas, cAppUtils.sReserva, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Primavera9.Primavera9.pDocVendas(cAppUtils.dtklinhas, cAppUtils.sReserva, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
                                                 else if (cAppUtils.bInternos)
                                                 {
                                                     cAppUtils.AddLog("Debug", "Z2", cConst.MAIN_METHOD, ref sLogError, false, false);
-                                                    Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
                                                 else
                                                 {
@@ -1663,12 +1663,12 @@ namespace Driver_GALDERO_V40
                                                 if (cAppUtils.bEncomendas || cAppUtils.bCompras)
                                                 {
                                                     cAppUtils.AddLog("Debug", "Z3", cConst.MAIN_METHOD, ref sLogError, false, false);
-                                                    Primavera9.Primavera9.pDocCompras(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Primavera9.Primavera9.pDocCompras(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
                                                 else if (cAppUtils.bInternos)
                                                 {
                                                     cAppUtils.AddLog("Debug", "Z4", cConst.MAIN_METHOD, ref sLogError, false, false);
-                                                    Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
                                                 else
                                                 {
@@ -1691,7 +1691,7 @@ namespace Driver_GALDERO_V40
                                                 if (cAppUtils.bStock)
                                                 {
                                                     cAppUtils.AddLog("Debug", "Z5", cConst.MAIN_METHOD, ref sLogError, false, false);
-                                                    Primavera9.Primavera9.pDocStock(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Primavera9.Primavera9.pDocStock(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
                                                 else
                                                 {
@@ -1714,7 +1714,7 @@ namespace Driver_GALDERO_V40
                                                 if (cAppUtils.bInternos)
                                                 {
                                                     cAppUtils.AddLog("Debug", "Z6", cConst.MAIN_METHOD, ref sLogError, false, false);
-                                                    Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
                                                 else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPPRI10, ref sLogError, true, true);
                                                 if (sMsg != "")
@@ -1806,7 +1806,7 @@ namespace Driver_GALDERO_V40
 
                                             if (cAppUtils.sCFType.ToUpper() == "C")
                                             {
-                                                if (cAppUtils.bEncomendas || cAppUtils.bVendas) Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, iCampoLocalOrigem, 2, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                if (cAppUtils.bEncomendas || cAppUtils.bVendas) Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, iCampoLocalOrigem, 2, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPSAGE100C, ref sLogError, true, true);
@@ -1826,7 +1826,7 @@ namespace Driver_GALDERO_V40
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
                                             {
-                                                Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, 1, 1, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, 1, 1, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
 
                                                 if (sMsg != "")
                                                 {
@@ -1841,8 +1841,8 @@ namespace Driver_GALDERO_V40
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "S" || cAppUtils.sCFType.ToUpper() == "T")
                                             {
-                                                if (cAppUtils.bStock && cAppUtils.sCFType.ToUpper() == "S") Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, 1, 3, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
-                                                else if (cAppUtils.bStock && cAppUtils.sCFType.ToUpper() == "T") Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, 1, 4, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                if (cAppUtils.bStock && cAppUtils.sCFType.ToUpper() == "S") Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, 1, 3, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
+                                                else if (cAppUtils.bStock && cAppUtils.sCFType.ToUpper() == "T") Sage100c.Sage100c.pDocs(cAppUtils.dtklinhas, sSeccao, sMoeda, 1, 4, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPSAGE100C, ref sLogError, true, true);
@@ -2057,7 +2057,7 @@ namespace Driver_GALDERO_V40
                                             {
                                                 if (cAppUtils.bCompras || cAppUtils.bVendas)
                                                 {
-                                                    Sage50c.Sage50c.pDocumentos(cAppUtils.dtklinhas, sCodigoPortugal, sCodMoedaEuros, sCodigoEstadoFechar, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Sage50c.Sage50c.pDocumentos(cAppUtils.dtklinhas, sCodigoPortugal, sCodMoedaEuros, sCodigoEstadoFechar, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
                                                 else
                                                 {
@@ -2078,7 +2078,7 @@ namespace Driver_GALDERO_V40
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "S")
                                             {
-                                                if (cAppUtils.bStock) Sage50c.Sage50c.pDocStock(cAppUtils.dtklinhas, sCodigoPortugal, sCodMoedaEuros, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                if (cAppUtils.bStock) Sage50c.Sage50c.pDocStock(cAppUtils.dtklinhas, sCodigoPortugal, sCodMoedaEuros, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", 7, ref sLogError, true, true);
@@ -2134,9 +2134,9 @@ namespace Driver_GALDERO_V40
                                             {
                                                 if (cAppUtils.bEncomendas || cAppUtils.bVendas)
                                                 {
-                                                    Primavera10.Primavera10.pDocVendas(cAppUtils.dtklinhas, cAppUtils.sReserva, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Primavera10.Primavera10.pDocVendas(cAppUtils.dtklinhas, cAppUtils.sReserva, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
-                                                else if (cAppUtils.bInternos) Primavera10.Primavera10.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                else if (cAppUtils.bInternos) Primavera10.Primavera10.PDocInternos(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
@@ -2155,8 +2155,8 @@ namespace Driver_GALDERO_V40
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "F")
                                             {
-                                                if (cAppUtils.bEncomendas || cAppUtils.bCompras) Primavera10.Primavera10.pDocCompras(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
-                                                else if (cAppUtils.bInternos) Primavera10.Primavera10.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                if (cAppUtils.bEncomendas || cAppUtils.bCompras) Primavera10.Primavera10.pDocCompras(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
+                                                else if (cAppUtils.bInternos) Primavera10.Primavera10.PDocInternos(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
@@ -2176,7 +2176,7 @@ namespace Driver_GALDERO_V40
                                             }
                                             else if (cAppUtils.sCFType.ToUpper() == "S")
                                             {
-                                                if (cAppUtils.bStock) Primavera10.Primavera10.pDocStock(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                if (cAppUtils.bStock) Primavera10.Primavera10.pDocStock(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
@@ -2198,7 +2198,7 @@ namespace Driver_GALDERO_V40
                                             {
                                                 if (cAppUtils.bInternos)
                                                 {
-                                                    Primavera10.Primavera10.PDocInternos(cAppUtils.dtklinhas, sNombreCampoCabecalho1, sNombreCampoLinha1, ref sMsg);
+                                                    Primavera10.Primavera10.PDocInternos(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
 
                                                     if (sMsg != "")
                                                     {
