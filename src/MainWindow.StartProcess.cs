@@ -44,7 +44,6 @@ namespace Driver_GALDERO_V40
             try
             {
                 cAppUtils.myCommandLineArgs = Environment.GetCommandLineArgs();
-                var arrInput = Environment.GetCommandLineArgs();
                 var sPrintTest = "";
                 if (cAppUtils.myCommandLineArgs.Count() > 1)
                     sPrintTest = cAppUtils.myCommandLineArgs[1];
@@ -53,10 +52,10 @@ namespace Driver_GALDERO_V40
                 {
                     sLogStamp = cConversions.sysDateToStringStamp(DateTime.Now);
 
-                    if (arrInput.Count() > 1)
+                    if (cAppUtils.myCommandLineArgs.Count() > 1)
                     {
                         var i = 0;
-                        foreach (var sInput in arrInput)
+                        foreach (var sInput in cAppUtils.myCommandLineArgs)
                         {
                             switch (i)
                             {
@@ -226,7 +225,7 @@ namespace Driver_GALDERO_V40
                 cAppUtils.tblNUM = 0;
 
 
-                if (cAppUtils.sDocTipo != "INV" && cAppUtils.sDocTipo != "" && (arrInput.Count() > 2 && arrInput.Count() < 11))
+                if (cAppUtils.sDocTipo != "INV" && cAppUtils.sDocTipo != "" && (cAppUtils.myCommandLineArgs.Count() > 2 && cAppUtils.myCommandLineArgs.Count() < 11))
                 {
                     sMessage = "Parâmetros insuficientes, verificar se está definida a série de integração nos parâmetros ERP ";
                     iExitCode = 0;
@@ -356,14 +355,13 @@ namespace Driver_GALDERO_V40
 
                 if (cAppUtils.sDocTipo == "/ATCOMUNICA")
                 {
-                    var sBuffer = cAppUtils.sInternalStamp.Split(Convert.ToChar(7));
-                    var s_IDProduto = cAppUtils.sInternalStamp.Replace("'", "");
-                    var sopcod = cStrings.sysExtractString(s_IDProduto, 1, "*");
-                    var sopvar = cStrings.sysExtractString(s_IDProduto, 2, "*");
-                    var sentdoc = cStrings.sysExtractString(s_IDProduto, 3, "*");
-                    var sterm = cStrings.sysExtractString(s_IDProduto, 4, "*");
-                    var swstamp = cStrings.sysExtractString(s_IDProduto, 5, "*");
-                    var skey = cStrings.sysExtractString(s_IDProduto, 6, "*");
+                    var sDados = cAppUtils.sInternalStamp.Replace("'", "");
+                    var sopcod = cStrings.sysExtractString(sDados, 1, "*");
+                    var sopvar = cStrings.sysExtractString(sDados, 2, "*");
+                    var sentdoc = cStrings.sysExtractString(sDados, 3, "*");
+                    var sterm = cStrings.sysExtractString(sDados, 4, "*");
+                    var swstamp = cStrings.sysExtractString(sDados, 5, "*");
+                    var skey = cStrings.sysExtractString(sDados, 6, "*");
 
                     var currentDomain = AppDomain.CurrentDomain;
                     currentDomain.AssemblyResolve += currentDomain_AssemblyResolve;
@@ -580,41 +578,39 @@ namespace Driver_GALDERO_V40
                     {
                         //PRIMAVERA ATÉ 10.0
                         case 2:
-                            var s_IDProduto = cAppUtils.sInternalStamp.Replace("'", "");
-                            var TIPODOCV = cStrings.sysExtractString(s_IDProduto, 1, "*");
-                            var EMAIL = cStrings.sysExtractString(s_IDProduto, 2, "*");
-                            var NDOC = cConversions.sysStringToInt(cStrings.sysExtractString(s_IDProduto, 3, "*"));
-                            var ns = cStrings.sysExtractString(s_IDProduto, 4, "*");
-                            var x = cConversions.sysStringToInt(cStrings.sysExtractString(s_IDProduto, 5, "*"));
-                            var NOMEIMPRESSORA = cStrings.sysExtractString(s_IDProduto, 6, "*");
-                            var i = (short)x;
-                            Primavera9.Primavera9.Imprime(TIPODOCV, EMAIL, NDOC, ns, i, NOMEIMPRESSORA, ref sMessage);
+                            var sDados = cAppUtils.sInternalStamp.Replace("'", "");
+                            var TIPODOCV = cStrings.sysExtractString(sDados, 1, "*");
+                            var SERIE = cStrings.sysExtractString(sDados, 2, "*");
+                            var NDOC = cConversions.sysStringToInt(cStrings.sysExtractString(sDados, 3, "*"));
+                            var FILIAL = cStrings.sysExtractString(sDados, 4, "*");
+                            var COPIAS = (short)cConversions.sysStringToInt(cStrings.sysExtractString(sDados, 5, "*"));
+                            var REPORT = cStrings.sysExtractString(sDados, 6, "*");
+                            Primavera9.Primavera9.Imprime(TIPODOCV, SERIE, NDOC, FILIAL, COPIAS, REPORT, ref sMessage);
                             break;
                             //FIM PRIMAVERA ATÉ 10.0
 
                         //PRIMAVERA A PARTIR DE 10.0
                         case 6:
-                            var s_IDProduto1 = cAppUtils.sInternalStamp.Replace("'", "");
-                            var TIPODOCV1 = cStrings.sysExtractString(s_IDProduto1, 1, "*");
-                            var EMAIL1 = cStrings.sysExtractString(s_IDProduto1, 2, "*");
-                            var NDOC1 = cConversions.sysStringToInt(cStrings.sysExtractString(s_IDProduto1, 3, "*"));
-                            var ns1 = cStrings.sysExtractString(s_IDProduto1, 4, "*");
-                            var x1 = cConversions.sysStringToInt(cStrings.sysExtractString(s_IDProduto1, 5, "*"));
-                            var NOMEIMPRESSORA1 = cStrings.sysExtractString(s_IDProduto1, 6, "*");
-                            var i1 = (short)x1;
-                            Primavera10.Primavera10.Imprime(TIPODOCV1, EMAIL1, NDOC1, ns1, i1, NOMEIMPRESSORA1,
+                            var sDados1 = cAppUtils.sInternalStamp.Replace("'", "");
+                            var TIPODOCV1 = cStrings.sysExtractString(sDados1, 1, "*");
+                            var SERIE1 = cStrings.sysExtractString(sDados1, 2, "*");
+                            var NDOC1 = cConversions.sysStringToInt(cStrings.sysExtractString(sDados1, 3, "*"));
+                            var FILIAL1 = cStrings.sysExtractString(sDados1, 4, "*");
+                            var COPIAS1 = (short)cConversions.sysStringToInt(cStrings.sysExtractString(sDados1, 5, "*"));
+                            var REPORT1 = cStrings.sysExtractString(sDados1, 6, "*");
+                            Primavera10.Primavera10.Imprime(TIPODOCV1, SERIE1, NDOC1, FILIAL1, COPIAS1, REPORT1,
                                 ref sMessage);
                             break;
                         //FIM PRIMAVERA A PARTIR DE 10.0
 
                         //ETICA
                         case 8:
-                            var s_IDProduto2 = cAppUtils.sInternalStamp.Replace("'", "");
-                            var TIPODOCV2 = cStrings.sysExtractString(s_IDProduto2, 1, "*");
-                            var EMAIL2 = cStrings.sysExtractString(s_IDProduto2, 2, "*");
-                            var subject = cStrings.sysExtractString(s_IDProduto2, 3, "*");
-                            var msg = cStrings.sysExtractString(s_IDProduto2, 4, "*");
-                            var NDOC2 = cConversions.sysStringToInt(cStrings.sysExtractString(s_IDProduto2, 5, "*"));
+                            var sDados2 = cAppUtils.sInternalStamp.Replace("'", "");
+                            var TIPODOCV2 = cStrings.sysExtractString(sDados2, 1, "*");
+                            var EMAIL2 = cStrings.sysExtractString(sDados2, 2, "*");
+                            var subject = cStrings.sysExtractString(sDados2, 3, "*");
+                            var msg = cStrings.sysExtractString(sDados2, 4, "*");
+                            var NDOC2 = cConversions.sysStringToInt(cStrings.sysExtractString(sDados2, 5, "*"));
                             cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET19, ref sLogError);
                             if (Eticadata19.Eticadata19.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA,
                                     cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP,
@@ -646,12 +642,12 @@ namespace Driver_GALDERO_V40
 
 
                         case 9:
-                            var s_IDProduto3 = cAppUtils.sInternalStamp.Replace("'", "");
-                            var TIPODOCV3 = cStrings.sysExtractString(s_IDProduto3, 1, "*");
-                            var EMAIL3 = cStrings.sysExtractString(s_IDProduto3, 2, "*");
-                            var subject1 = cStrings.sysExtractString(s_IDProduto3, 3, "*");
-                            var msg1 = cStrings.sysExtractString(s_IDProduto3, 4, "*");
-                            var NDOC3 = cConversions.sysStringToInt(cStrings.sysExtractString(s_IDProduto3, 5, "*"));
+                            var sDados3 = cAppUtils.sInternalStamp.Replace("'", "");
+                            var TIPODOCV3 = cStrings.sysExtractString(sDados3, 1, "*");
+                            var EMAIL3 = cStrings.sysExtractString(sDados3, 2, "*");
+                            var subject1 = cStrings.sysExtractString(sDados3, 3, "*");
+                            var msg1 = cStrings.sysExtractString(sDados3, 4, "*");
+                            var NDOC3 = cConversions.sysStringToInt(cStrings.sysExtractString(sDados3, 5, "*"));
                             cAppUtils.AddLog("Debug", "A Inicializar a API", cConst.ERPET2223, ref sLogError);
                             if (Eticadata22.Eticadata22.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA,
                                     cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP,

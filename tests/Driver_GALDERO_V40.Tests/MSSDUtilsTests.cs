@@ -9,13 +9,13 @@ namespace Driver_GALDERO_V40.Tests
         [Fact]
         public void sysExtractString_LeOsCamposDoArgumentoImpdoc()
         {
-            // /IMPDOC: tipo*email*número*série*cópias*impressora
-            string s_IDProduto = "FA*cliente@exemplo.pt*123*A*2*HP LaserJet";
+            // /IMPDOC (Primavera): tipo*série*número*filial*cópias*report
+            string sDados = "FA*A*123*000*2*GCPVLS01";
 
-            Assert.Equal("FA", cStrings.sysExtractString(s_IDProduto, 1, "*"));
-            Assert.Equal("123", cStrings.sysExtractString(s_IDProduto, 3, "*"));
-            Assert.Equal("HP LaserJet", cStrings.sysExtractString(s_IDProduto, 6, "*"));
-            Assert.Equal("", cStrings.sysExtractString(s_IDProduto, 7, "*"));
+            Assert.Equal("FA", cStrings.sysExtractString(sDados, 1, "*"));
+            Assert.Equal("123", cStrings.sysExtractString(sDados, 3, "*"));
+            Assert.Equal("GCPVLS01", cStrings.sysExtractString(sDados, 6, "*"));
+            Assert.Equal("", cStrings.sysExtractString(sDados, 7, "*"));
             Assert.Equal("", cStrings.sysExtractString("", 2, "*"));
         }
 
