@@ -334,7 +334,7 @@ namespace Driver_GALDERO_V40
                 string Cust = "56";
                 string Moeda = "KG";
                 string Uni2 = "1*1";
-                string result = "0"; ;
+                string result = "0";
 
                 if (Check == "F")
                     Price = Pre;
@@ -395,7 +395,7 @@ namespace Driver_GALDERO_V40
                     break;
             }
 
-            if (cAppUtils.sDocTipo.ToUpper() == "imp".ToUpper())
+            if (cAppUtils.sDocTipo.ToUpper() == "IMP")
             {
                 if (Result != "")
                     cAppUtils.AddLog("Erro a imprimir: ", Result, cConst.ERPPRI10, ref sLogError, true, true, false);

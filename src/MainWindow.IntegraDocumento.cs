@@ -31,13 +31,11 @@ namespace Driver_GALDERO_V40
 
             eTipoContagem = cConversions.sysStringToInt(cAppUtils.sTipoContagem);
 
-            AppDomain currentDomain = default(AppDomain);
-
-            currentDomain = AppDomain.CurrentDomain;
+            AppDomain currentDomain = AppDomain.CurrentDomain;
 
             currentDomain.AssemblyResolve += new ResolveEventHandler(currentDomain_AssemblyResolve);
 
-            currentDomain.AssemblyResolve += new System.ResolveEventHandler(CurrentDomain_AssemblyResolvePRI);
+            currentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolvePRI);
 
             try
             {
@@ -1275,7 +1273,7 @@ namespace Driver_GALDERO_V40
                                 }
                                 break;
                             default:
-                                if (cAppUtils.ERP == cAppUtils.ERPType.Eticadata19.ToString())
+                                if (cAppUtils.ERP == cAppUtils.ERPType.Eticadata19)
                                 {
                                     sQuery += "ORDER BY StampBo, MovDate,MovTime";
                                 }
@@ -1304,9 +1302,9 @@ namespace Driver_GALDERO_V40
 
                             for (int i = 0; i < 15; i++)
                             {
-                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[ipt_ref]".ToUpper(), "");
-                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[ipt_lot]".ToUpper(), "");
-                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[ipt_quantity]".ToUpper(), "");
+                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[IPT_REF]", "");
+                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[IPT_LOT]", "");
+                                sNomeCampoLinha[i] = sNomeCampoLinha[i].ToUpper().Replace("[IPT_QUANTITY]", "");
                             }
 
                             string[] sTypeFieldCabecalho = { sTypeFieldCab1, sTypeFieldCab2, sTypeFieldCab3, sTypeFieldCab4, sTypeFieldCab5, sTypeFieldCab6, sTypeFieldCab7, sTypeFieldCab8, sTypeFieldCab9, sTypeFieldCab10, sTypeFieldCab11, sTypeFieldCab12, sTypeFieldCab13, sTypeFieldCab14, sTypeFieldCab15 };

@@ -804,16 +804,12 @@ namespace Driver_GALDERO_V40
 
         private Assembly currentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
-            Assembly MyAssembly, objExecutingAssemblies;
+            Assembly MyAssembly;
             string strTempAssmbPath = "";
-
-            objExecutingAssemblies = Assembly.GetExecutingAssembly();
-            AssemblyName[] arrReferencedAssmbNames = objExecutingAssemblies.GetReferencedAssemblies();
 
             //Get the Name of the AssemblyName          
             string[] strTempAssmbArr = args.Name.Split(new char[] { ',' });
             string strTempAssmbName = strTempAssmbArr[0];
-            string version = strTempAssmbArr[1];
             string culture = strTempAssmbArr[2];
             if (strTempAssmbName.EndsWith(".resources") && !culture.EndsWith("neutral"))
                 //skip resources
