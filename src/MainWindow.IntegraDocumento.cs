@@ -627,8 +627,8 @@ namespace Driver_GALDERO_V40
                         string sTypeFieldLin14 = "";
                         string sTypeFieldLin15 = "";
 
-                        string sCampo1 = "";
-                        string sCampo2 = "";
+                        string sCamposSelect = "";
+                        string sCamposGroupBy = "";
 
                         if (dtkNomeCampos != null && dtkNomeCampos.Rows.Count > 0)
                         {
@@ -640,180 +640,180 @@ namespace Driver_GALDERO_V40
                                         sNUField1 = oRw[0].ToString();
                                         if (sNUField1 != "")
                                         {
-                                            sCampo1 += ",CabUserField1";
-                                            sCampo2 += ",CabUserField1";
+                                            sCamposSelect += ",CabUserField1";
+                                            sCamposGroupBy += ",CabUserField1";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField1";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField1";
                                         }
                                         break;
                                     case "CAB_USER_FIELD2_INTEGRATION_NAME":
                                         sNUField2 = oRw[0].ToString();
                                         if (sNUField2 != "")
                                         {
-                                            sCampo1 += ",CabUserField2";
-                                            sCampo2 += ",CabUserField2";
+                                            sCamposSelect += ",CabUserField2";
+                                            sCamposGroupBy += ",CabUserField2";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField2";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField2";
                                         }
                                         break;
                                     case "CAB_USER_FIELD3_INTEGRATION_NAME":
                                         sNUField3 = oRw[0].ToString();
                                         if (sNUField3 != "")
                                         {
-                                            sCampo1 += ",CabUserField3";
-                                            sCampo2 += ",CabUserField3";
+                                            sCamposSelect += ",CabUserField3";
+                                            sCamposGroupBy += ",CabUserField3";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField3";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField3";
                                         }
                                         break;
                                     case "CAB_USER_FIELD4_INTEGRATION_NAME":
                                         sNUField4 = oRw[0].ToString();
                                         if (sNUField4 != "")
                                         {
-                                            sCampo1 += ",CabUserField4";
-                                            sCampo2 += ",CabUserField4";
+                                            sCamposSelect += ",CabUserField4";
+                                            sCamposGroupBy += ",CabUserField4";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField4";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField4";
                                         }
                                         break;
                                     case "CAB_USER_FIELD5_INTEGRATION_NAME":
                                         sNUField5 = oRw[0].ToString();
                                         if (sNUField5 != "")
                                         {
-                                            sCampo1 += ",CabUserField5";
-                                            sCampo2 += ",CabUserField5";
+                                            sCamposSelect += ",CabUserField5";
+                                            sCamposGroupBy += ",CabUserField5";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField5";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField5";
                                         }
                                         break;
                                     case "CAB_USER_FIELD6_INTEGRATION_NAME":
                                         sNUField6 = oRw[0].ToString();
                                         if (sNUField6 != "")
                                         {
-                                            sCampo1 += ",CabUserField6";
-                                            sCampo2 += ",CabUserField6";
+                                            sCamposSelect += ",CabUserField6";
+                                            sCamposGroupBy += ",CabUserField6";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField6";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField6";
                                         }
                                         break;
                                     case "CAB_USER_FIELD7_INTEGRATION_NAME":
                                         sNUField7 = oRw[0].ToString();
                                         if (sNUField7 != "")
                                         {
-                                            sCampo1 += ",CabUserField7";
-                                            sCampo2 += ",CabUserField7";
+                                            sCamposSelect += ",CabUserField7";
+                                            sCamposGroupBy += ",CabUserField7";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField7";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField7";
                                         }
                                         break;
                                     case "CAB_USER_FIELD8_INTEGRATION_NAME":
                                         sNUField8 = oRw[0].ToString();
                                         if (sNUField8 != "")
                                         {
-                                            sCampo1 += ",CabUserField8";
-                                            sCampo2 += ",CabUserField8";
+                                            sCamposSelect += ",CabUserField8";
+                                            sCamposGroupBy += ",CabUserField8";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField8";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField8";
                                         }
                                         break;
                                     case "CAB_USER_FIELD9_INTEGRATION_NAME":
                                         sNUField9 = oRw[0].ToString();
                                         if (sNUField9 != "")
                                         {
-                                            sCampo1 += ",CabUserField9";
-                                            sCampo2 += ",CabUserField9";
+                                            sCamposSelect += ",CabUserField9";
+                                            sCamposGroupBy += ",CabUserField9";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField9";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField9";
                                         }
                                         break;
                                     case "CAB_USER_FIELD10_INTEGRATION_NAME":
                                         sNUField10 = oRw[0].ToString();
                                         if (sNUField10 != "")
                                         {
-                                            sCampo1 += ",CabUserField10";
-                                            sCampo2 += ",CabUserField10";
+                                            sCamposSelect += ",CabUserField10";
+                                            sCamposGroupBy += ",CabUserField10";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField10";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField10";
                                         }
                                         break;
                                     case "CAB_USER_FIELD11_INTEGRATION_NAME":
                                         sNUField11 = oRw[0].ToString();
                                         if (sNUField11 != "")
                                         {
-                                            sCampo1 += ",CabUserField11";
-                                            sCampo2 += ",CabUserField11";
+                                            sCamposSelect += ",CabUserField11";
+                                            sCamposGroupBy += ",CabUserField11";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField11";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField11";
                                         }
                                         break;
                                     case "CAB_USER_FIELD12_INTEGRATION_NAME":
                                         sNUField12 = oRw[0].ToString();
                                         if (sNUField12 != "")
                                         {
-                                            sCampo1 += ",CabUserField12";
-                                            sCampo2 += ",CabUserField12";
+                                            sCamposSelect += ",CabUserField12";
+                                            sCamposGroupBy += ",CabUserField12";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField12";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField12";
                                         }
                                         break;
                                     case "CAB_USER_FIELD13_INTEGRATION_NAME":
                                         sNUField13 = oRw[0].ToString();
                                         if (sNUField13 != "")
                                         {
-                                            sCampo1 += ",CabUserField13";
-                                            sCampo2 += ",CabUserField13";
+                                            sCamposSelect += ",CabUserField13";
+                                            sCamposGroupBy += ",CabUserField13";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField13";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField13";
                                         }
                                         break;
                                     case "CAB_USER_FIELD14_INTEGRATION_NAME":
                                         sNUField14 = oRw[0].ToString();
                                         if (sNUField14 != "")
                                         {
-                                            sCampo1 += ",CabUserField14";
-                                            sCampo2 += ",CabUserField14";
+                                            sCamposSelect += ",CabUserField14";
+                                            sCamposGroupBy += ",CabUserField14";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField14";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField14";
                                         }
                                         break;
                                     case "CAB_USER_FIELD15_INTEGRATION_NAME":
                                         sNUField15 = oRw[0].ToString();
                                         if (sNUField15 != "")
                                         {
-                                            sCampo1 += ",CabUserField15";
-                                            sCampo2 += ",CabUserField15";
+                                            sCamposSelect += ",CabUserField15";
+                                            sCamposGroupBy += ",CabUserField15";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as CabUserField15";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as CabUserField15";
                                         }
                                         break;
 
@@ -821,12 +821,12 @@ namespace Driver_GALDERO_V40
                                         sNULField1 = oRw[0].ToString();
                                         if (sNULField1 != "")
                                         {
-                                            sCampo1 += ",LinUserField1";
-                                            sCampo2 += ",LinUserField1";
+                                            sCamposSelect += ",LinUserField1";
+                                            sCamposGroupBy += ",LinUserField1";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField1";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField1";
                                         }
                                         break;
 
@@ -834,168 +834,168 @@ namespace Driver_GALDERO_V40
                                         sNULField2 = oRw[0].ToString();
                                         if (sNULField2 != "")
                                         {
-                                            sCampo1 += ",LinUserField2";
-                                            sCampo2 += ",LinUserField2";
+                                            sCamposSelect += ",LinUserField2";
+                                            sCamposGroupBy += ",LinUserField2";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField2";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField2";
                                         }
                                         break;
                                     case "LIN_USER_FIELD3_INTEGRATION_NAME":
                                         sNULField3 = oRw[0].ToString();
                                         if (sNULField3 != "")
                                         {
-                                            sCampo1 += ",LinUserField3";
-                                            sCampo2 += ",LinUserField3";
+                                            sCamposSelect += ",LinUserField3";
+                                            sCamposGroupBy += ",LinUserField3";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField3";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField3";
                                         }
                                         break;
                                     case "LIN_USER_FIELD4_INTEGRATION_NAME":
                                         sNULField4 = oRw[0].ToString();
                                         if (sNULField4 != "")
                                         {
-                                            sCampo1 += ",LinUserField4";
-                                            sCampo2 += ",LinUserField4";
+                                            sCamposSelect += ",LinUserField4";
+                                            sCamposGroupBy += ",LinUserField4";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField4";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField4";
                                         }
                                         break;
                                     case "LIN_USER_FIELD5_INTEGRATION_NAME":
                                         sNULField5 = oRw[0].ToString();
                                         if (sNULField5 != "")
                                         {
-                                            sCampo1 += ",LinUserField5";
-                                            sCampo2 += ",LinUserField5";
+                                            sCamposSelect += ",LinUserField5";
+                                            sCamposGroupBy += ",LinUserField5";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField5";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField5";
                                         }
                                         break;
                                     case "LIN_USER_FIELD6_INTEGRATION_NAME":
                                         sNULField6 = oRw[0].ToString();
                                         if (sNULField6 != "")
                                         {
-                                            sCampo1 += ",LinUserField6";
-                                            sCampo2 += ",LinUserField6";
+                                            sCamposSelect += ",LinUserField6";
+                                            sCamposGroupBy += ",LinUserField6";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField6";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField6";
                                         }
                                         break;
                                     case "LIN_USER_FIELD7_INTEGRATION_NAME":
                                         sNULField7 = oRw[0].ToString();
                                         if (sNULField7 != "")
                                         {
-                                            sCampo1 += ",LinUserField7";
-                                            sCampo2 += ",LinUserField7";
+                                            sCamposSelect += ",LinUserField7";
+                                            sCamposGroupBy += ",LinUserField7";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField7";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField7";
                                         }
                                         break;
                                     case "LIN_USER_FIELD8_INTEGRATION_NAME":
                                         sNULField8 = oRw[0].ToString();
                                         if (sNULField8 != "")
                                         {
-                                            sCampo1 += ",LinUserField8";
-                                            sCampo2 += ",LinUserField8";
+                                            sCamposSelect += ",LinUserField8";
+                                            sCamposGroupBy += ",LinUserField8";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField8";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField8";
                                         }
                                         break;
                                     case "LIN_USER_FIELD9_INTEGRATION_NAME":
                                         sNULField9 = oRw[0].ToString();
                                         if (sNULField9 != "")
                                         {
-                                            sCampo1 += ",LinUserField9";
-                                            sCampo2 += ",LinUserField9";
+                                            sCamposSelect += ",LinUserField9";
+                                            sCamposGroupBy += ",LinUserField9";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField9";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField9";
                                         }
                                         break;
                                     case "LIN_USER_FIELD10_INTEGRATION_NAME":
                                         sNULField10 = oRw[0].ToString();
                                         if (sNULField10 != "")
                                         {
-                                            sCampo1 += ",LinUserField10";
-                                            sCampo2 += ",LinUserField10";
+                                            sCamposSelect += ",LinUserField10";
+                                            sCamposGroupBy += ",LinUserField10";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField10";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField10";
                                         }
                                         break;
                                     case "LIN_USER_FIELD11_INTEGRATION_NAME":
                                         sNULField11 = oRw[0].ToString();
                                         if (sNULField11 != "")
                                         {
-                                            sCampo1 += ",LinUserField11";
-                                            sCampo2 += ",LinUserField11";
+                                            sCamposSelect += ",LinUserField11";
+                                            sCamposGroupBy += ",LinUserField11";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField11";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField11";
                                         }
                                         break;
                                     case "LIN_USER_FIELD12_INTEGRATION_NAME":
                                         sNULField12 = oRw[0].ToString();
                                         if (sNULField12 != "")
                                         {
-                                            sCampo1 += ",LinUserField12";
-                                            sCampo2 += ",LinUserField12";
+                                            sCamposSelect += ",LinUserField12";
+                                            sCamposGroupBy += ",LinUserField12";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField12";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField12";
                                         }
                                         break;
                                     case "LIN_USER_FIELD13_INTEGRATION_NAME":
                                         sNULField13 = oRw[0].ToString();
                                         if (sNULField13 != "")
                                         {
-                                            sCampo1 += ",LinUserField13";
-                                            sCampo2 += ",LinUserField13";
+                                            sCamposSelect += ",LinUserField13";
+                                            sCamposGroupBy += ",LinUserField13";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField13";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField13";
                                         }
                                         break;
                                     case "LIN_USER_FIELD14_INTEGRATION_NAME":
                                         sNULField14 = oRw[0].ToString();
                                         if (sNULField14 != "")
                                         {
-                                            sCampo1 += ",LinUserField14";
-                                            sCampo2 += ",LinUserField14";
+                                            sCamposSelect += ",LinUserField14";
+                                            sCamposGroupBy += ",LinUserField14";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField14";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField14";
                                         }
                                         break;
                                     case "LIN_USER_FIELD15_INTEGRATION_NAME":
                                         sNULField15 = oRw[0].ToString();
                                         if (sNULField15 != "")
                                         {
-                                            sCampo1 += ",LinUserField15";
-                                            sCampo2 += ",LinUserField15";
+                                            sCamposSelect += ",LinUserField15";
+                                            sCamposGroupBy += ",LinUserField15";
                                         }
                                         else
                                         {
-                                            sCampo1 += ", CAST('' as varchar(1)) as LinUserField15";
+                                            sCamposSelect += ", CAST('' as varchar(1)) as LinUserField15";
                                         }
                                         break;
 
@@ -1172,8 +1172,8 @@ namespace Driver_GALDERO_V40
                             cAppUtils.sEstadoStock = "DISP";
                         }
 
-                        if (!sCampo1.Contains("CabUserField")) sCampo1 += ", CAST('' as varchar(1)) as CabUserField1, CAST('' as varchar(1)) as CabUserField2, CAST('' as varchar(1)) as CabUserField3, CAST('' as varchar(1)) as CabUserField4, CAST('' as varchar(1)) as CabUserField5, CAST('' as varchar(1)) as CabUserField6, CAST('' as varchar(1)) as CabUserField7, CAST('' as varchar(1)) as CabUserField8, CAST('' as varchar(1)) as CabUserField9, CAST('' as varchar(1)) as CabUserField10, CAST('' as varchar(1)) as CabUserField11, CAST('' as varchar(1)) as CabUserField12, CAST('' as varchar(1)) as CabUserField13, CAST('' as varchar(1)) as CabUserField14, CAST('' as varchar(1)) as CabUserField15";
-                        if (!sCampo1.Contains("LinUserField")) sCampo1 += ", CAST('' as varchar(1)) as LinUserField1, CAST('' as varchar(1)) as LinUserField2, CAST('' as varchar(1)) as LinUserField3, CAST('' as varchar(1)) as LinUserField4, CAST('' as varchar(1)) as LinUserField5, CAST('' as varchar(1)) as LinUserField6, CAST('' as varchar(1)) as LinUserField7, CAST('' as varchar(1)) as LinUserField8, CAST('' as varchar(1)) as LinUserField9, CAST('' as varchar(1)) as LinUserField10, CAST('' as varchar(1)) as LinUserField11, CAST('' as varchar(1)) as LinUserField12, CAST('' as varchar(1)) as LinUserField13, CAST('' as varchar(1)) as LinUserField14, CAST('' as varchar(1)) as LinUserField15";
+                        if (!sCamposSelect.Contains("CabUserField")) sCamposSelect += ", CAST('' as varchar(1)) as CabUserField1, CAST('' as varchar(1)) as CabUserField2, CAST('' as varchar(1)) as CabUserField3, CAST('' as varchar(1)) as CabUserField4, CAST('' as varchar(1)) as CabUserField5, CAST('' as varchar(1)) as CabUserField6, CAST('' as varchar(1)) as CabUserField7, CAST('' as varchar(1)) as CabUserField8, CAST('' as varchar(1)) as CabUserField9, CAST('' as varchar(1)) as CabUserField10, CAST('' as varchar(1)) as CabUserField11, CAST('' as varchar(1)) as CabUserField12, CAST('' as varchar(1)) as CabUserField13, CAST('' as varchar(1)) as CabUserField14, CAST('' as varchar(1)) as CabUserField15";
+                        if (!sCamposSelect.Contains("LinUserField")) sCamposSelect += ", CAST('' as varchar(1)) as LinUserField1, CAST('' as varchar(1)) as LinUserField2, CAST('' as varchar(1)) as LinUserField3, CAST('' as varchar(1)) as LinUserField4, CAST('' as varchar(1)) as LinUserField5, CAST('' as varchar(1)) as LinUserField6, CAST('' as varchar(1)) as LinUserField7, CAST('' as varchar(1)) as LinUserField8, CAST('' as varchar(1)) as LinUserField9, CAST('' as varchar(1)) as LinUserField10, CAST('' as varchar(1)) as LinUserField11, CAST('' as varchar(1)) as LinUserField12, CAST('' as varchar(1)) as LinUserField13, CAST('' as varchar(1)) as LinUserField14, CAST('' as varchar(1)) as LinUserField15";
 
                         string sQueryParametros = "SELECT par.ParameterValue, par.ParameterID ";
                         sQueryParametros += "FROM u_Kapps_Parameters par ";
@@ -1224,7 +1224,7 @@ namespace Driver_GALDERO_V40
                         }
 
                         // VERIFICAR SE O DOCUMENTO EXISTE NA TABELA DO UTILIZADOR
-                        sQuery = "SELECT StampBo,StampBi,StampLin,Ref,Description,SUM(Qty) AS Qty,Lot,Serial,MovDate,DocType,DocNumber,Process,Validade,Warehouse,Location,ExternalDocNum,EntityType,EntityNumber,InternalStampDoc,UnitPrice,QtyUM,SUM(Qty2) AS Qty2,Qty2UM,WarehouseOut,LocationOut,MovTime,OriLineNumber,LineClose" + sCampo1 + ",DeliveryCustomer, DeliveryCode, ProductionDate ";
+                        sQuery = "SELECT StampBo,StampBi,StampLin,Ref,Description,SUM(Qty) AS Qty,Lot,Serial,MovDate,DocType,DocNumber,Process,Validade,Warehouse,Location,ExternalDocNum,EntityType,EntityNumber,InternalStampDoc,UnitPrice,QtyUM,SUM(Qty2) AS Qty2,Qty2UM,WarehouseOut,LocationOut,MovTime,OriLineNumber,LineClose" + sCamposSelect + ",DeliveryCustomer, DeliveryCode, ProductionDate ";
                         sQuery += ",SUM(NetWeight) as PesoTotal,  (SELECT ISNULL(UseWeight,0) FROM v_Kapps_Articles WHERE code=u_Kapps_DossierLin.Ref) AS UsaPeso ";
                         sQuery += ",(SELECT UseSerialNumber FROM v_Kapps_Articles WHERE code = u_Kapps_DossierLin.Ref) AS TipoNumeroSerie ";
                         sQuery += "FROM u_Kapps_DossierLin (NOLOCK) ";
@@ -1246,7 +1246,7 @@ namespace Driver_GALDERO_V40
                             sQuery += "and LoadNr=" + cAppUtils.LoadNr.ToString() + " ";
                         }
 
-                        sQuery += "GROUP BY StampBo,StampBi,StampLin,Ref,Description,Lot,Serial,MovDate,DocType,DocNumber,Process,Validade,Warehouse,Location,ExternalDocNum,EntityType,EntityNumber,InternalStampDoc,UnitPrice,QtyUM,Qty2UM,WarehouseOut,LocationOut,MovTime,OriLineNumber,LineClose" + sCampo2 + ",DeliveryCustomer, DeliveryCode, ProductionDate ";
+                        sQuery += "GROUP BY StampBo,StampBi,StampLin,Ref,Description,Lot,Serial,MovDate,DocType,DocNumber,Process,Validade,Warehouse,Location,ExternalDocNum,EntityType,EntityNumber,InternalStampDoc,UnitPrice,QtyUM,Qty2UM,WarehouseOut,LocationOut,MovTime,OriLineNumber,LineClose" + sCamposGroupBy + ",DeliveryCustomer, DeliveryCode, ProductionDate ";
 
                         switch (cAppUtils.sModulo)
                         {
