@@ -389,7 +389,7 @@ namespace Driver_GALDERO_V40
             KappsUtils.cAppUtils.CODEXER = TBCodExer.Text;
             KappsUtils.cAppUtils.ServiceURL = TBServiceUrl.Text;
 
-            if (cConversions.sysStringToInt(KappsUtils.cAppUtils.ERP) == 6 || ERPCB.SelectedIndex == 2)
+            if (cConversions.sysStringToInt(KappsUtils.cAppUtils.ERP) == (int)KappsUtils.cConstants.Opcoes.Primavera10 || ERPCB.SelectedIndex == (int)KappsUtils.cConstants.Opcoes.Primavera9)
             {
                 KappsUtils.cAppUtils.INSTANCIA = TBSistema.Text;
                 KappsUtils.cAppUtils.BDSISTEMA = "";

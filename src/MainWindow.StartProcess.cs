@@ -199,7 +199,7 @@ namespace Driver_GALDERO_V40
                 PassordTB.Password = cAppUtils.PASSWORD_SQL;
                 DatabaseTB.Text = cAppUtils.BD;
                 TBPathApi.Text = cAppUtils.PATH_API;
-                if (cConversions.sysStringToInt(cAppUtils.ERP) == 6 || cConversions.sysStringToInt(cAppUtils.ERP) == 2)
+                if (cConversions.sysStringToInt(cAppUtils.ERP) == (int)cConstants.Opcoes.Primavera10 || cConversions.sysStringToInt(cAppUtils.ERP) == (int)cConstants.Opcoes.Primavera9)
                     TBSistema.Text = cAppUtils.INSTANCIA;
                 else
                     TBSistema.Text = cAppUtils.BDSISTEMA;
