@@ -439,6 +439,7 @@ namespace Driver_GALDERO_V40
             }
             catch (Exception ex)
             {
+                cUtils.ShowWarning("Erro ao gravar as configurações: " + ex.Message, "Galdero");
                 KappsUtils.cAppUtils.pWriteLog("Erro ao gravar as configurações: " + ex.Message);
             }
             finally
@@ -810,7 +811,7 @@ namespace Driver_GALDERO_V40
             //Get the Name of the AssemblyName          
             string[] strTempAssmbArr = args.Name.Split(new char[] { ',' });
             string strTempAssmbName = strTempAssmbArr[0];
-            string culture = strTempAssmbArr[2];
+            string culture = strTempAssmbArr.Length > 2 ? strTempAssmbArr[2] : "";
             if (strTempAssmbName.EndsWith(".resources") && !culture.EndsWith("neutral"))
                 //skip resources
                 return null;
@@ -823,7 +824,7 @@ namespace Driver_GALDERO_V40
                 if (cStrings.sysRight(strTempAssmbPath, 1) != @"\")
                     strTempAssmbPath += @"\";
 
-                strTempAssmbPath = strTempAssmbPath + args.Name.Substring(0, args.Name.IndexOf(",")) + @".dll";
+                strTempAssmbPath = strTempAssmbPath + strTempAssmbName + @".dll";
             }
 
 
