@@ -29,7 +29,9 @@ namespace Driver_GALDERO_V40
         private void TestERPBtn_Click(object sender, RoutedEventArgs e)
         {
             AppDomain CurrentDomain = AppDomain.CurrentDomain;
+            CurrentDomain.AssemblyResolve -= new ResolveEventHandler(currentDomain_AssemblyResolve);
             CurrentDomain.AssemblyResolve += new ResolveEventHandler(currentDomain_AssemblyResolve);
+            CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolvePRI);
             CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolvePRI);
 
             ActualizarVariaveisGlobais();
@@ -381,7 +383,9 @@ namespace Driver_GALDERO_V40
             string Result = "";
 
             AppDomain CurrentDomain = AppDomain.CurrentDomain;
+            CurrentDomain.AssemblyResolve -= new ResolveEventHandler(currentDomain_AssemblyResolve);
             CurrentDomain.AssemblyResolve += new ResolveEventHandler(currentDomain_AssemblyResolve);
+            CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolvePRI);
             CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolvePRI);
 
             switch (int.Parse(cAppUtils.ERP))
