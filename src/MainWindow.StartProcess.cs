@@ -616,17 +616,17 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP,
                                     cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMessage))
                             {
-                                cAppUtils.AddLog("Debug", "Imprimir Início", cConst.ERPPRI10PRIMAVERA, ref sLogError);
+                                cAppUtils.AddLog("Debug", "Imprimir Início", cConst.ERPET19, ref sLogError);
                                 Eticadata19.Eticadata19.PrintReport_Diferido(TIPODOCV2, subject, EMAIL2, msg, NDOC2);
                                 if (sMessage != "")
                                 {
                                     iExitCode = 2;
-                                    cAppUtils.AddLog("Erro a imprimir", sMessage, cConst.ERPET2223, ref sLogError,
+                                    cAppUtils.AddLog("Erro a imprimir", sMessage, cConst.ERPET19, ref sLogError,
                                         true, true);
                                     throw new Exception(sMessage);
                                 }
 
-                                cAppUtils.AddLog("Debug", "Imprimir Fim", cConst.ERPET2223, ref sLogError);
+                                cAppUtils.AddLog("Debug", "Imprimir Fim", cConst.ERPET19, ref sLogError);
                                 Eticadata19.Eticadata19.pDisposeAPI();
                             }
                             else
@@ -653,7 +653,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP,
                                     cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMessage))
                             {
-                                cAppUtils.AddLog("Debug", "Imprimir Início", cConst.ERPPRI10PRIMAVERA, ref sLogError);
+                                cAppUtils.AddLog("Debug", "Imprimir Início", cConst.ERPET2223, ref sLogError);
                                 Eticadata22.Eticadata22.PrintReport_Diferido(TIPODOCV3, subject1, EMAIL3, msg1, NDOC3);
                                 if (sMessage != "")
                                 {
