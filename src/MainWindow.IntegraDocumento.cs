@@ -28,13 +28,16 @@ namespace Driver_GALDERO_V40
         private void IntegraDocumento(ref string sMsg, bool bAuto = true)
         {
             int iResult = 0; int eTipoContagem;
+            Action oFechaAPI = null; // a API do ERP que está aberta, a fechar se a integração falhar
 
             eTipoContagem = cConversions.sysStringToInt(cAppUtils.sTipoContagem);
 
             AppDomain currentDomain = AppDomain.CurrentDomain;
 
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(currentDomain_AssemblyResolve);
             currentDomain.AssemblyResolve += new ResolveEventHandler(currentDomain_AssemblyResolve);
 
+            currentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolvePRI);
             currentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolvePRI);
 
             try
@@ -169,6 +172,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET19, ref sLogError, true, false);
                                     if (Eticadata19.Eticadata19.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA, cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP, cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMsg))
                                     {
+                                        oFechaAPI = Eticadata19.Eticadata19.pDisposeAPI;
                                         cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPET19, ref sLogError, true, false);
 
                                         // O DOCUMENTO DE CONTAGEM PODE SER ASSISTIDO E TER OUTRO DOCUMENTO PARA CONTAR.
@@ -277,6 +281,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET2223, ref sLogError, true, false);
                                     if (Eticadata22.Eticadata22.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA, cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP, cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMsg))
                                     {
+                                        oFechaAPI = Eticadata22.Eticadata22.pDisposeAPI;
                                         
                                         cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPET2223, ref sLogError, true, false);
 
@@ -388,6 +393,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPPRI10, ref sLogError, true, false);
                                     if (Primavera9.Primavera9.pInitAPI(ref sMsg))
                                     {
+                                        oFechaAPI = Primavera9.Primavera9.pDisposeAPI;
                                         cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPPRI10, ref sLogError, true, false);
                                         Primavera9.Primavera9.pInventario(cAppUtils.dtkCabInventarios, cAppUtils.dtkLinInventarios, eTipoContagem, ref sMsg);
 
@@ -421,6 +427,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                     if (Sage100c.Sage100c.pInitAPI(ref sMsg))
                                     {
+                                        oFechaAPI = Sage100c.Sage100c.pDisposeAPI;
                                         cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                         Sage100c.Sage100c.pInventario(cAppUtils.dtkCabInventarios, cAppUtils.dtkLinInventarios, sCampoCodSerie, sCampoCodStockDescrepante, sCodigoIDcontagem, sCampoCodExercicio, eTipoContagem, ref sMsg);
                                         if (sMsg != "")
@@ -474,6 +481,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", 7, ref sLogError, true, false);
                                     if (Sage50c.Sage50c.pInitAPI(ref sMsg))
                                     {
+                                        oFechaAPI = Sage50c.Sage50c.pDisposeAPI;
                                         cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", 7, ref sLogError, true, false);
                                         Sage50c.Sage50c.pInventario(cAppUtils.dtkCabInventarios, cAppUtils.dtkLinInventarios, sCodigoIDcontagem, sCampoCodStockDescrepante, sCampoPermitirZero, eTipoContagem, ref sMsg);
                                         if (sMsg != "")
@@ -505,6 +513,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                     if (Primavera10.Primavera10.pInitAPI(ref sMsg))
                                     {
+                                        oFechaAPI = Primavera10.Primavera10.pDisposeAPI;
                                         cAppUtils.AddLog("A iniciar a integração - " + cAppUtils.sCFType.ToUpper(), "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                         Primavera10.Primavera10.pInventario(cAppUtils.dtkCabInventarios, cAppUtils.dtkLinInventarios, eTipoContagem, ref sMsg);
 
@@ -1338,6 +1347,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET19, ref sLogError, true, false);
                                     if (Eticadata19.Eticadata19.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA, cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP, cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMsg))
                                     {
+                                        oFechaAPI = Eticadata19.Eticadata19.pDisposeAPI;
                                         cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPET19, ref sLogError, true, false);
                                         Eticadata19.Eticadata19.pTipoDocIntegrar(cAppUtils.sTipoDoc, ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bStock, ref sMsg);
 
@@ -1490,6 +1500,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPET2223, ref sLogError, true, false);
                                     if (Eticadata22.Eticadata22.pInitAPI(cAppUtils.SERVIDOR, cAppUtils.BDSISTEMA, cAppUtils.UTILIZADOR_SQL, cAppUtils.PASSWORD_SQL, cAppUtils.UTILIZADOR_ERP, cAppUtils.PASSWORD_ERP, cAppUtils.CODIGO_EMPRESA, ref sMsg))
                                     {
+                                        oFechaAPI = Eticadata22.Eticadata22.pDisposeAPI;
                                         cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPET2223, ref sLogError, true, false);
                                         Eticadata22.Eticadata22.pTipoDocIntegrar(cAppUtils.sTipoDoc, ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bStock, ref sMsg);
 
@@ -1621,6 +1632,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPPRI10, ref sLogError, true, false);
                                     if (Primavera9.Primavera9.pInitAPI(ref sMsg))
                                     {
+                                        oFechaAPI = Primavera9.Primavera9.pDisposeAPI;
                                         cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPPRI10, ref sLogError, true, false);
                                         Primavera9.Primavera9.pTipoDocIntegrar(ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bInternos, ref cAppUtils.bStock, ref sMsg);
 
@@ -1643,6 +1655,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
                                                 if (sMsg != "")
@@ -1671,6 +1684,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
                                                 if (sMsg != "")
@@ -1694,6 +1708,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
                                                 if (sMsg != "")
@@ -1714,7 +1729,12 @@ namespace Driver_GALDERO_V40
                                                     cAppUtils.AddLog("Debug", "Z6", cConst.MAIN_METHOD, ref sLogError, false, false);
                                                     Primavera9.Primavera9.PDocInternos(cAppUtils.dtklinhas, sNomeCampoCabecalho, sNomeCampoLinha, ref sMsg);
                                                 }
-                                                else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPPRI10, ref sLogError, true, true);
+                                                else
+                                                {
+                                                    cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPPRI10, ref sLogError, true, true);
+                                                    sMsg = "Documento não autorizado";
+                                                    throw new Exception(sMsg);
+                                                }
                                                 if (sMsg != "")
                                                 {
                                                     iResult = 3;
@@ -1755,6 +1775,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                     if (Sage100c.Sage100c.pInitAPI(ref sMsg))
                                     {
+                                        oFechaAPI = Sage100c.Sage100c.pDisposeAPI;
                                         cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPSAGE100C, ref sLogError, true, false);
                                         Sage100c.Sage100c.pTipoDocIntegrar(ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bInternos, ref cAppUtils.bStock, ref sMsg);
 
@@ -1808,6 +1829,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPSAGE100C, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
 
@@ -1844,6 +1866,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPSAGE100C, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
 
@@ -1922,6 +1945,7 @@ namespace Driver_GALDERO_V40
                                             else
                                             {
                                                 cAppUtils.AddLog("Erro na integração", "Não detetou documento", 6, ref sLogError, true, true);
+                                                sMsg = "Não detetou documento";
                                                 throw new Exception(sMsg);
                                             }
 
@@ -1942,6 +1966,7 @@ namespace Driver_GALDERO_V40
                                             else
                                             {
                                                 cAppUtils.AddLog("Erro na integração", "Não detetou documento", 6, ref sLogError, true, true);
+                                                sMsg = "Não detetou documento";
                                                 throw new Exception(sMsg);
                                             }
 
@@ -1962,6 +1987,7 @@ namespace Driver_GALDERO_V40
                                             else
                                             {
                                                 cAppUtils.AddLog("Erro na integração", "Não detetou documento", 6, ref sLogError, true, true);
+                                                sMsg = "Não detetou documento";
                                                 throw new Exception(sMsg);
                                             }
 
@@ -1990,7 +2016,12 @@ namespace Driver_GALDERO_V40
                                                 cAppUtils.AddLog("Fim da integração", "", 6, ref sLogError, true, false);
                                             }
                                         }
-                                        else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), 6, ref sLogError, true, true);
+                                        else
+                                        {
+                                            cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), 6, ref sLogError, true, true);
+                                            sMsg = "Documento não autorizado";
+                                            throw new Exception(sMsg);
+                                        }
                                     }
                                     else
                                     {
@@ -2011,6 +2042,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", 7, ref sLogError, true, false);
                                     if (Sage50c.Sage50c.pInitAPI(ref sMsg))
                                     {
+                                        oFechaAPI = Sage50c.Sage50c.pDisposeAPI;
                                         string sQueryReservaSage = "SELECT par.ParameterValue, par.ParameterID FROM u_Kapps_Parameters par WHERE par.ParameterID in ('MOEDA','COD_LOTE','DOC_CLOSE_COD') ";
                                         sQueryReservaSage += "and par.ParameterType = 'GENERAL' ";
                                         sQueryReservaSage += "and par.APPCODE = 'SYT'";
@@ -2042,6 +2074,7 @@ namespace Driver_GALDERO_V40
                                         if (sCodigoEstadoFechar == "")
                                         {
                                             cAppUtils.AddLog("Preencher o parametro no utilizador [Código do estado para fechar documento (Sage 50C)]", "Parâmetro não foi preenchido", 7, ref sLogError, true, false);
+                                            sMsg = "Preencher o parametro no utilizador [Código do estado para fechar documento (Sage 50C)]";
                                             throw new Exception(sMsg);
                                         }
 
@@ -2060,6 +2093,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", 7, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
 
@@ -2080,6 +2114,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", 7, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
 
@@ -2121,6 +2156,7 @@ namespace Driver_GALDERO_V40
                                     cAppUtils.AddLog("A Inicializar a API", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                     if (Primavera10.Primavera10.pInitAPI(ref sMsg))
                                     {
+                                        oFechaAPI = Primavera10.Primavera10.pDisposeAPI;
                                         cAppUtils.AddLog("A verificar o tipo de documento a integrar", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                         Primavera10.Primavera10.pTipoDocIntegrar(ref cAppUtils.sCFType, ref cAppUtils.bVendas, ref cAppUtils.bEncomendas, ref cAppUtils.bCompras, ref cAppUtils.bInternos, ref cAppUtils.bStock, ref sMsg);
 
@@ -2138,6 +2174,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
                                                 if (sMsg != "")
@@ -2158,6 +2195,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
 
@@ -2178,6 +2216,7 @@ namespace Driver_GALDERO_V40
                                                 else
                                                 {
                                                     cAppUtils.AddLog("Erro na integração", "Não detetou documento", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
+                                                    sMsg = "Não detetou documento";
                                                     throw new Exception(sMsg);
                                                 }
 
@@ -2209,7 +2248,12 @@ namespace Driver_GALDERO_V40
                                                         cAppUtils.AddLog("Fim da integração", "", cConst.ERPPRI10PRIMAVERA, ref sLogError, true, false);
                                                     }
                                                 }
-                                                else cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
+                                                else
+                                                {
+                                                    cAppUtils.AddLog("Erro na integração - Documento não autorizado", cAppUtils.sCFType.ToUpper(), cConst.ERPPRI10PRIMAVERA, ref sLogError, true, true);
+                                                    sMsg = "Documento não autorizado";
+                                                    throw new Exception(sMsg);
+                                                }
                                             }
                                         }
                                         else
@@ -2249,7 +2293,7 @@ namespace Driver_GALDERO_V40
                 }
                 else
                 {
-                    if ((cAppUtils.sDocTipo.ToUpper() != "") || (cAppUtils.sInternalStamp != ""))
+                    if ((cAppUtils.sDocTipo.ToUpper() != "") || (cAppUtils.sInternalStamp != "") || bAuto)
                     {
                         if (bAuto) pEndProcess(2);
                         else cUtils.ShowInfo("Tem de inserir o stamp do documento!", "Integração");
@@ -2259,6 +2303,7 @@ namespace Driver_GALDERO_V40
             }
             catch (Exception oEx)
             {
+                if (oFechaAPI != null) oFechaAPI();
                 sMsg = oEx.Message;
                 if (iResult == 0)
                 {
